@@ -1,0 +1,11 @@
+namespace ValmeDex.Contracts.Enumerations
+{
+    public enum LoggingSource
+    {
+        ELLETECIntranet = 1,
+        myRAPID,
+        Messaging,
+        ELLETECQuoteForms,
+        IXREMEXReports
+    }
+}

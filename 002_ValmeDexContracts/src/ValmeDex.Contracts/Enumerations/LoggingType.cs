@@ -1,0 +1,10 @@
+namespace ValmeDex.Contracts.Enumerations
+{
+    public enum LoggingType
+    {
+        Information = 1,
+        Warning,
+        Error,
+        Critical
+    }
+}

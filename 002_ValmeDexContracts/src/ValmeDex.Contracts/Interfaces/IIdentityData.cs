@@ -1,0 +1,7 @@
+namespace ValmeDex.Contracts.Interfaces
+{
+    public interface IIdentityData
+    {
+        int Id { get; set; }
+    }
+}

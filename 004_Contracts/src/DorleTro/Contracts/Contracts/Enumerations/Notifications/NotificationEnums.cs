@@ -1,0 +1,18 @@
+namespace Shared.Contracts.Enumerations.Notifications
+{
+	public class NotificationEnums
+	{
+		public enum EmailType
+		{
+			SolidQuote = 1,
+
+			RapidQuote = 2,
+
+			CustomerService = 3,
+			
+			Development_Notifications = 4,
+
+			Development_Logs = 5
+		}
+	}
+}

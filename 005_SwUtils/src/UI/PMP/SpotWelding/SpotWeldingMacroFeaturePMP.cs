@@ -1,0 +1,84 @@
+namespace SwUtils.UI.PMP
+{
+    using SolidWorks.Interop.sldworks;
+    using SolidWorks.Interop.swconst;
+    using System;
+
+    public class SpotWeldingMacroFeaturePMP
+    {
+        #region "private variables"
+        private SolidWorks.Interop.sldworks.IPropertyManagerPage2 mPropertyPage;
+
+        private SpotWeldingMacroFeaturePMPHandler mHandler;
+        private bool mAutoShowPM;
+        private Mouse mMouse;
+        IFeature mEditMacroFeature;
+        private SpotWeldPreview mPreview;
+
+        private SldWorks mSwApp;
+
+        #endregion
+
+        #region "Constructor & Destructor"
+        /// <summary>
+        /// Constructor: Creates a PropertyManagerPage after 
+        /// checking the input parameter.
+        /// </summary>
+        /// <param name="swApp"></param>
+        public SpotWeldingMacroFeaturePMP(SldWorks swApp)
+        {
+            mSwApp = swApp;
+            CreatePropertyManagerPage();
+        }
+
+        #endregion
+
+        #region "Methods"
+        /// <summary>
+        /// function to create a new Property Manager Page
+        /// </summary>
+        protected void CreatePropertyManagerPage()
+        {
+            int errors = -1;
+            int options = (int)(swPropertyManagerPageOptions_e.swPropertyManagerOptions_OkayButton |
+                swPropertyManagerPageOptions_e.swPropertyManagerOptions_CancelButton |
+                swPropertyManagerPageOptions_e.swPropertyManagerOptions_LockedPage);
+
+            mHandler = new SpotWeldingMacroFeaturePMPHandler(this);
+            mPropertyPage = mSwApp.CreatePropertyManagerPage("Spot Welding", options, mHandler, ref errors)
+                as IPropertyManagerPage2;
+
+            if (mPropertyPage != null)
+                if (errors == (int)swPropertyManagerPageStatus_e.swPropertyManagerPage_Okay)
+                {
+                    try
+                    {
+                        AddControls();
+                    }
+                    catch (System.Exception e)
+                    {
+                        mSwApp.SendMsgToUser2(e.Message, 
+                            0,
+                            0);
+                    }
+                }
+        }
+
+        /// <summary>
+        /// The function adds controls to Property manager page
+        /// </summary>
+        protected void AddControls()
+        {
+            mPropertyPage.SetMessage3("Create points on which to perform welding", (int)swPropertyManagerPageMessageVisibility_e.swMessageBoxVisible,
+                (int)swPropertyManagerPageMessageExpanded_e.swMessageBoxExpand, "Caption");
+        }
+        #endregion
+
+        private int _Mouse_MouseLBtnUpNotify(int X, int Y, int WParam)
+        {
+            return 0;
+        }
+    }
+
+
+}

@@ -1,0 +1,7 @@
+namespace Utils
+{
+    public interface IAutoQuotingException
+    {
+        string AutoQuotingError { get; }
+    }
+}
