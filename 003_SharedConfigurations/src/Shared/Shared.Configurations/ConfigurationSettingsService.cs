@@ -117,24 +117,24 @@ namespace Shared.Configurations
     // those email addresses from the smtpclient provider.
     private static void Initialize(RapidEmailConfiguration emailConfig)
     {
-      emailConfig.AdminEmail = GetEmailInfo(NotificationEnums.EmailType.Sender, CompanyEnums.RsmdbCompany.eRapidManufacturing).Email;
+      emailConfig.AdminEmail = GetEmailInfo(NotificationEnums.EmailType.Sender, CompanyEnums.RsmdbCompany.RM).Email;
       emailConfig.AddSteveToCC = false;
-      emailConfig.CustomerServiceRMEmail = GetEmailInfo(NotificationEnums.EmailType.CustomerService, CompanyEnums.RsmdbCompany.eRapidManufacturing).Email;
-      emailConfig.CustomerServiceIXREMEXEmail = GetEmailInfo(NotificationEnums.EmailType.CustomerService, CompanyEnums.RsmdbCompany.RapidSeat).Email;
-      emailConfig.DevEmail = GetEmailInfo(NotificationEnums.EmailType.Developer, CompanyEnums.RsmdbCompany.RapidSeat).Email;
+      emailConfig.CustomerServiceRMEmail = GetEmailInfo(NotificationEnums.EmailType.CustomerService, CompanyEnums.RsmdbCompany.RM).Email;
+      emailConfig.CustomerServiceIXREMEXEmail = GetEmailInfo(NotificationEnums.EmailType.CustomerService, CompanyEnums.RsmdbCompany.IXREMEX).Email;
+      emailConfig.DevEmail = GetEmailInfo(NotificationEnums.EmailType.Developer, CompanyEnums.RsmdbCompany.IXREMEX).Email;
       emailConfig.InvoicesRmEmail = "rm-invoices@company.example";
       emailConfig.InvoicesIxremexEmail = "ixremex-invoices@company.example";
-      emailConfig.MailSettingsDevTeamEmail = GetEmailInfo(NotificationEnums.EmailType.Developer, CompanyEnums.RsmdbCompany.RapidSeat).Email;
-      emailConfig.MailSettingsEmailSender = GetEmailInfo(NotificationEnums.EmailType.Sender, CompanyEnums.RsmdbCompany.RapidSeat).Email;
+      emailConfig.MailSettingsDevTeamEmail = GetEmailInfo(NotificationEnums.EmailType.Developer, CompanyEnums.RsmdbCompany.IXREMEX).Email;
+      emailConfig.MailSettingsEmailSender = GetEmailInfo(NotificationEnums.EmailType.Sender, CompanyEnums.RsmdbCompany.IXREMEX).Email;
       emailConfig.MailSettingsEmailSender3d = "3dprint@company.example";
-      emailConfig.MailSettingsEmailSenderRm = GetEmailInfo(NotificationEnums.EmailType.Sender, CompanyEnums.RsmdbCompany.eRapidManufacturing).Email;
-      emailConfig.MailSettingsNetworkUserName = GetEmailInfo(NotificationEnums.EmailType.Administrator, CompanyEnums.RsmdbCompany.RapidSeat).Email;
-      emailConfig.MailSettingsRecipient = GetEmailInfo(NotificationEnums.EmailType.SystemRecipient, CompanyEnums.RsmdbCompany.RapidSeat).Email;
+      emailConfig.MailSettingsEmailSenderRm = GetEmailInfo(NotificationEnums.EmailType.Sender, CompanyEnums.RsmdbCompany.RM).Email;
+      emailConfig.MailSettingsNetworkUserName = GetEmailInfo(NotificationEnums.EmailType.Administrator, CompanyEnums.RsmdbCompany.IXREMEX).Email;
+      emailConfig.MailSettingsRecipient = GetEmailInfo(NotificationEnums.EmailType.SystemRecipient, CompanyEnums.RsmdbCompany.IXREMEX).Email;
       emailConfig.MailSettingsTestEmailAddress = "test@test.test";
       emailConfig.MikeEmail = "person.a@company.example";
-      emailConfig.ProblemQuoteEmail = GetEmailInfo(NotificationEnums.EmailType.Sender, CompanyEnums.RsmdbCompany.RapidSeat).Email;
-      emailConfig.RapidQuoteEmail = GetEmailInfo(NotificationEnums.EmailType.Sender, CompanyEnums.RsmdbCompany.RapidSeat).Email;
-      emailConfig.RapidQuoteRmEmail = GetEmailInfo(NotificationEnums.EmailType.Sender, CompanyEnums.RsmdbCompany.eRapidManufacturing).Email;
+      emailConfig.ProblemQuoteEmail = GetEmailInfo(NotificationEnums.EmailType.Sender, CompanyEnums.RsmdbCompany.IXREMEX).Email;
+      emailConfig.RapidQuoteEmail = GetEmailInfo(NotificationEnums.EmailType.Sender, CompanyEnums.RsmdbCompany.IXREMEX).Email;
+      emailConfig.RapidQuoteRmEmail = GetEmailInfo(NotificationEnums.EmailType.Sender, CompanyEnums.RsmdbCompany.RM).Email;
       emailConfig.SalesforceMail_3ad = "agent.b@mail.example";
       emailConfig.SalesforceMail_CEO_RM = "nh-rm-ceo@company.example";
       emailConfig.SalesforceMail_CEO_IXREMEX = "nh-ixremex-ceo@company.example";
@@ -143,12 +143,12 @@ namespace Shared.Configurations
       emailConfig.SalesforceMail_Jill = "person.d@company.example";
       emailConfig.SalesforceMail_Kristen = "person.e@agency.example";
       emailConfig.SalesforceMail_Marketing = "nh-marketing@company.example";
-      emailConfig.SalesforceMail_IXREMEX_eRapidManufacturing = GetEmailInfo(NotificationEnums.EmailType.Sender, CompanyEnums.RsmdbCompany.RapidSeat).Email;
+      emailConfig.SalesforceMail_IXREMEX_eRapidManufacturing = GetEmailInfo(NotificationEnums.EmailType.Sender, CompanyEnums.RsmdbCompany.IXREMEX).Email;
       emailConfig.SalesforceMail_Sam = "person.f@partner.example";
       emailConfig.SalesforceMailCC_RGlenn = "person.g@company.example";
       emailConfig.SalesforceMailCC_SGarron = "person.h@company.example;";
-      emailConfig.SalesforceMailCustomerServiceRM = GetEmailInfo(NotificationEnums.EmailType.CustomerService, CompanyEnums.RsmdbCompany.eRapidManufacturing).Email;
-      emailConfig.SalesforceMailCustomerServiceIXREMEX = GetEmailInfo(NotificationEnums.EmailType.CustomerService, CompanyEnums.RsmdbCompany.RapidSeat).Email;
+      emailConfig.SalesforceMailCustomerServiceRM = GetEmailInfo(NotificationEnums.EmailType.CustomerService, CompanyEnums.RsmdbCompany.RM).Email;
+      emailConfig.SalesforceMailCustomerServiceIXREMEX = GetEmailInfo(NotificationEnums.EmailType.CustomerService, CompanyEnums.RsmdbCompany.IXREMEX).Email;
       emailConfig.SalesRepEmptyEmail = "person.i@company.example";
       emailConfig.TylerEmail = "person.i@company.example";
       emailConfig.UserCreatedEmailSubject = "Action Required! Confirm myRapid User Creation ";

@@ -12,7 +12,15 @@ namespace Shared.Contracts.Enumerations.Notifications
 			
 			Development_Notifications = 4,
 
-			Development_Logs = 5
+			Development_Logs = 5,
+
+			Sender = 6,
+
+			Developer = 7,
+
+			Administrator = 8,
+
+			SystemRecipient = 9
 		}
 	}
 }

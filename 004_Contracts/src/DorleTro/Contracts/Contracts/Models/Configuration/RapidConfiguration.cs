@@ -25,7 +25,7 @@ namespace Shared.Contracts.Models.Configuration
 		
 		public virtual string Braintree_PrivateKey { get; } = "<BRAINTREE_PRIVATE_KEY>";
 		
-		public virtual LoggingType RapidLogLevel { get; } = LoggingType.Normal;
+		public virtual LoggingType RapidLogLevel { get; } = LoggingType.Information;
 
 		public virtual string ApplicationPublicURL { get; } = "https://portal.example:443";
 
