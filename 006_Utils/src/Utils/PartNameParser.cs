@@ -43,6 +43,7 @@ namespace Utils
             Match match = mRevRegex.Match(fileName);
             if (match.Success)
             {
+                partName = match.Groups[PART_NAME_GROUP].Value;
                 if (match.Groups[REVISION_SEPARATOR_GROUP].Value == "-" || match.Groups[REVISION_GROUP].Length > 4)
                 {
                     revision = "";
@@ -59,6 +60,7 @@ namespace Utils
                 match = mNoRevRegex.Match(fileName);
                 if (match.Success)
                 {
+                    partName = match.Groups[PART_NAME_GROUP].Value;
                     if (match.Groups[REVISION_GROUP].Length > 0)
                     {
                         revision = match.Groups[REVISION_GROUP].Value;
