@@ -1,0 +1,166 @@
+// Stand-in for SolidWorks (the host's modelling): builds a body's faces, edges and vertices from the model
+// file's primitives - boxes and plates, holes and bosses as cylinders, bends as ring sectors - sharing
+// vertices and edges where primitives meet; where two primitives touch face to face that face is inside and goes.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SolidWorks.StandIn
+{
+    internal sealed class Builder
+    {
+        internal readonly BodyImpl Body; internal FeatureImpl Feature;
+        internal Builder(BodyImpl body, FeatureImpl feature) { Body = body; Feature = feature; }
+
+        VertexImpl Vert(V3 p)
+        {
+            var v = Body.Vertices.FirstOrDefault(x => x.P.Near(p));
+            if (v == null) Body.Vertices.Add(v = new VertexImpl { P = p, Body = Body });
+            return v;
+        }
+        EdgeImpl Line(V3 a, V3 b, out bool sense)
+        {
+            VertexImpl va = Vert(a), vb = Vert(b);
+            var e = Body.Edges.FirstOrDefault(x => x.Curve is LineGeom && ((x.V0 == va && x.V1 == vb) || (x.V0 == vb && x.V1 == va)));
+            if (e == null) Body.Edges.Add(e = new EdgeImpl { Curve = new LineGeom(a, b - a), V0 = va, V1 = vb, T0 = 0, T1 = (b - a).Length, Body = Body });
+            sense = e.V0 == va;
+            return e;
+        }
+        EdgeImpl Circle(CircleGeom g)
+        {
+            var e = Body.Edges.FirstOrDefault(x => x.Closed && x.Curve is CircleGeom c && c.C.Near(g.C) && Math.Abs(c.R - g.R) < 1e-9 && Math.Abs(Math.Abs(c.A.Dot(g.A)) - 1) < 1e-9);
+            if (e == null) Body.Edges.Add(e = new EdgeImpl { Curve = g, T0 = 0, T1 = 2 * Math.PI, Body = Body });
+            return e;
+        }
+        EdgeImpl Arc(CircleGeom g, double t0, double t1)
+        {
+            VertexImpl va = Vert(g.At(t0)), vb = Vert(g.At(t1));
+            var e = Body.Edges.FirstOrDefault(x => x.Curve is CircleGeom c && c.C.Near(g.C) && ((x.V0 == va && x.V1 == vb) || (x.V0 == vb && x.V1 == va)));
+            if (e == null) Body.Edges.Add(e = new EdgeImpl { Curve = g, V0 = va, V1 = vb, T0 = t0, T1 = t1, Body = Body });
+            return e;
+        }
+
+        FaceImpl Face(SurfaceGeom s, bool sense, params List<(EdgeImpl e, bool sense)>[] loops)
+        {
+            var f = new FaceImpl { Surface = s, Sense = sense, Body = Body, Feature = Feature };
+            for (int i = 0; i < loops.Length; i++)
+            {
+                var l = new LoopImpl { Face = f, Outer = i == 0 || !(s is PlaneGeom) };
+                foreach (var (e, se) in loops[i]) { var c = new CoEdgeImpl { Edge = e, Sense = se, Loop = l }; e.CoEdges.Add(c); l.CoEdges.Add(c); }
+                f.Loops.Add(l);
+            }
+            Body.Faces.Add(f); Feature?.Faces.Add(f);
+            return f;
+        }
+        void Remove(FaceImpl f)
+        {
+            foreach (var c in f.Loops.SelectMany(l => l.CoEdges)) c.Edge.CoEdges.Remove(c);
+            Body.Faces.Remove(f); f.Feature?.Faces.Remove(f);
+            Body.Edges.RemoveAll(e => e.CoEdges.Count == 0);
+            Body.Vertices.RemoveAll(v => !Body.Edges.Any(e => e.V0 == v || e.V1 == v));
+        }
+
+        // a planar face with straight edges through pts, facing n; a face already there on the same corners is inside: both go
+        internal FaceImpl Polygon(IList<V3> pts, V3 n)
+        {
+            var newell = new V3();
+            for (int i = 0; i < pts.Count; i++) newell = newell + pts[i].Cross(pts[(i + 1) % pts.Count]);
+            if (newell.Dot(n) < 0) pts = pts.Reverse().ToList();
+            var twin = Body.Faces.FirstOrDefault(f => f.Plane != null && f.Loops.Count == 1 && f.Loops[0].CoEdges.Count == pts.Count
+                && pts.All(p => f.Loops[0].CoEdges.Any(c => c.Start.Near(p))));
+            if (twin != null) { Remove(twin); return null; }
+            var loop = new List<(EdgeImpl, bool)>();
+            for (int i = 0; i < pts.Count; i++) { var e = Line(pts[i], pts[(i + 1) % pts.Count], out var s); loop.Add((e, s)); }
+            return Face(new PlaneGeom(pts[0], n, pts[1] - pts[0]), true, loop);
+        }
+
+        internal void Box(V3 min, V3 size)
+        {
+            V3 dx = new V3(size.X, 0, 0), dy = new V3(0, size.Y, 0), dz = new V3(0, 0, size.Z), max = min + size;
+            Polygon(new[] { min, min + dy, min + dy + dz, min + dz }, new V3(-1, 0, 0));
+            Polygon(new[] { max, max - dy, max - dy - dz, max - dz }, new V3(1, 0, 0));
+            Polygon(new[] { min, min + dx, min + dx + dz, min + dz }, new V3(0, -1, 0));
+            Polygon(new[] { max, max - dx, max - dx - dz, max - dz }, new V3(0, 1, 0));
+            Polygon(new[] { min, min + dx, min + dx + dy, min + dy }, new V3(0, 0, -1));
+            Polygon(new[] { max, max - dx, max - dx - dy, max - dy }, new V3(0, 0, 1));
+            Body.Mass.Add(MassPart.Box(min, size, 1));
+        }
+
+        // the planar face on which point p lies (inside its outer loop)
+        internal FaceImpl FaceAt(V3 p) => Body.Faces.FirstOrDefault(f => f.Plane != null && Math.Abs((p - f.Plane.O).Dot(f.Plane.N)) < 1e-9 && f.Contains(p));
+
+        // a hole from centre c on a face, into the material along a, of radius r and depth (0: through to the face it meets)
+        internal void Hole(V3 c, V3 a, double r, double depth)
+        {
+            a = a.Unit();
+            var entry = FaceAt(c);
+            if (depth <= 0)
+            {
+                var hits = Body.Faces.Where(f => f != entry && f.Plane != null).SelectMany(f => f.Hits(c, a)).ToList();
+                depth = hits.Count == 0 ? 0 : hits.Min();
+            }
+            Cylinder(c, a, r, depth, entry, false);
+            Body.Mass.Add(MassPart.Cylinder(c, a, r, depth, -1));
+        }
+
+        // a boss standing on a face at centre c, along a, of radius r and height h
+        internal void Boss(V3 c, V3 a, double r, double h)
+        {
+            a = a.Unit();
+            Cylinder(c, a, r, h, FaceAt(c), true);
+            Body.Mass.Add(MassPart.Cylinder(c, a, r, h, 1));
+        }
+
+        // the wall (hole: facing the axis; boss: facing away) with its end circles; the far end closes on a face there or a disk
+        void Cylinder(V3 c, V3 a, double r, double h, FaceImpl start, bool boss)
+        {
+            var e1 = a.AnyPerpendicular();
+            var c0 = Circle(new CircleGeom(c, a, r, e1)); var c1 = Circle(new CircleGeom(c + a * h, a, r, e1));
+            if (start != null) AddLoop(start, c0);
+            var end = boss ? null : FaceAt(c + a * h);
+            var wall = Face(new RevGeom(c, a, r, e1), boss, new List<(EdgeImpl, bool)> { (c0, true) }, new List<(EdgeImpl, bool)> { (c1, false) });
+            wall.U0 = 0; wall.U1 = 2 * Math.PI; wall.V0 = 0; wall.V1 = h;
+            if (end != null) AddLoop(end, c1);
+            else { var n = boss ? a : -a; Face(new PlaneGeom(c + a * h, n, e1), true, new List<(EdgeImpl, bool)> { (c1, a.Dot(n) > 0) }); }
+        }
+        // a closed cylinder: its wall and two end disks (the modeler's primitive)
+        internal void Rod(V3 c, V3 a, double r, double h)
+        {
+            a = a.Unit(); var e1 = a.AnyPerpendicular();
+            var c0 = Circle(new CircleGeom(c, a, r, e1)); var c1 = Circle(new CircleGeom(c + a * h, a, r, e1));
+            var wall = Face(new RevGeom(c, a, r, e1), true, new List<(EdgeImpl, bool)> { (c0, true) }, new List<(EdgeImpl, bool)> { (c1, false) });
+            wall.U0 = 0; wall.U1 = 2 * Math.PI; wall.V0 = 0; wall.V1 = h;
+            Face(new PlaneGeom(c, -a, e1), true, new List<(EdgeImpl, bool)> { (c0, false) });
+            Face(new PlaneGeom(c + a * h, a, e1), true, new List<(EdgeImpl, bool)> { (c1, true) });
+            Body.Mass.Add(MassPart.Cylinder(c, a, r, h, 1));
+        }
+        void AddLoop(FaceImpl f, EdgeImpl circle)
+        {
+            var l = new LoopImpl { Face = f, Outer = false };
+            var c = new CoEdgeImpl { Edge = circle, Sense = ((CircleGeom)circle.Curve).A.Dot(f.OutwardNormal) < 0, Loop = l };
+            circle.CoEdges.Add(c); l.CoEdges.Add(c); f.Loops.Add(l);
+        }
+
+        // a bend: the ring sector about the axis through p along a (width w), from the radial direction s by angle th,
+        // inner radius ri, thickness t; its end faces meet the plates it joins
+        internal void Bend(V3 p, V3 a, V3 s, double ri, double t, double th, double w)
+        {
+            a = a.Unit(); s = (s - a * s.Dot(a)).Unit();
+            double ro = ri + t;
+            CircleGeom i0 = new CircleGeom(p, a, ri, s), i1 = new CircleGeom(p + a * w, a, ri, s), o0 = new CircleGeom(p, a, ro, s), o1 = new CircleGeom(p + a * w, a, ro, s);
+            var ai0 = Arc(i0, 0, th); var ai1 = Arc(i1, 0, th); var ao0 = Arc(o0, 0, th); var ao1 = Arc(o1, 0, th);
+            V3 pi0 = i0.At(0), pi1 = i1.At(0), po0 = o0.At(0), po1 = o1.At(0), qi0 = i0.At(th), qi1 = i1.At(th), qo0 = o0.At(th), qo1 = o1.At(th);
+            var inner = Face(new RevGeom(p, a, ri, s), false, Loop((ai0, true), L(qi0, qi1), (ai1, false), L(pi1, pi0)));
+            var outer = Face(new RevGeom(p, a, ro, s), true, Loop((ao0, true), L(qo0, qo1), (ao1, false), L(po1, po0)));
+            foreach (var f in new[] { inner, outer }) { f.U0 = 0; f.U1 = th; f.V0 = 0; f.V1 = w; }
+            Face(new PlaneGeom(p, -a, s), true, Loop((ai0, true), L(qi0, qo0), (ao0, false), L(po0, pi0)));
+            Face(new PlaneGeom(p + a * w, a, s), true, Loop((ai1, true), L(qi1, qo1), (ao1, false), L(po1, pi1)));
+            var mid = (s * Math.Cos(th) + a.Cross(s) * Math.Sin(th));
+            Polygon(new[] { pi0, po0, po1, pi1 }, s.Cross(a));
+            Polygon(new[] { qi0, qo0, qo1, qi1 }, a.Cross(mid));
+            Body.Mass.Add(MassPart.Sector(p, a, s, ri, ro, th, w));
+        }
+        (EdgeImpl, bool) L(V3 from, V3 to) { var e = Line(from, to, out var s); return (e, s); }
+        static List<(EdgeImpl, bool)> Loop(params (EdgeImpl, bool)[] c) => c.ToList();
+    }
+}
