@@ -21,9 +21,9 @@ namespace SwUtils
         Dictionary<IFace2, IEnumerable<Point3D>> PointsCache = new Dictionary<IFace2, IEnumerable<Point3D>>();
         public Dictionary<Vector3D, ParallelRayTriIntersector> RayTraceCache = new Dictionary<Vector3D, ParallelRayTriIntersector>();
         int times = 200;
-        public SmallestBoxHelper mBoxHelper;
+        public LargestBoxHelper mBoxHelper;
 
-        public MachineDirectionsHelper(ISldWorks swApp, SmallestBoxHelper boxHelper, Dictionary<Vector3D, ParallelRayTriIntersector> rayTraceCache, IEnumerable<Triangle> tessellation)
+        public MachineDirectionsHelper(ISldWorks swApp, LargestBoxHelper boxHelper, Dictionary<Vector3D, ParallelRayTriIntersector> rayTraceCache, IEnumerable<Triangle> tessellation)
         {
             Triangles = tessellation;
             RayTraceCache = rayTraceCache;
@@ -44,7 +44,7 @@ namespace SwUtils
             {
                 Utils.DrawPoints(result.SelectMany(res => res.Value), mSwApp);
             }
-            else if (output == MachineDirections_OutputTypes.Color)
+            else if (output == MachineDirections_OutputTypes.Faces)
             {
                 Utils.HighlightFaces(result.Select(res => res.Key), mSwApp);
             }
@@ -60,7 +60,7 @@ namespace SwUtils
                 mBoxHelper.XAxis.GetNormalized(),
                 mBoxHelper.YAxis.GetNormalized()
             };
-            var directions = Utils.GetDirectionsFromPart(mSwApp.IActiveDoc2, bodies, defaultVectors);
+            var directions = Utils.GetDirectionsFromPart(mSwApp.IActiveDoc2, bodies, defaultVectors.ToArray());
             Dictionary<Vector3D, IEnumerable<Point3D> > map = new Dictionary<Vector3D, IEnumerable<Point3D>>();
             List<IFace2> outliningFaces = new List<IFace2>();
             foreach (var body in bodies)

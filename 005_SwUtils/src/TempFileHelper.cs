@@ -36,6 +36,8 @@ namespace SwUtils
             this.mSldWorks = sldWorks;
             this.mDoc = doc;
             this.mStoragePath = storagePath;
+            this.StepFileExtension = stepFileExtension;
+            this.PreviewImageExtension = previewImageExtension;
 
             if (File.Exists(doc.GetPathName()))
             {

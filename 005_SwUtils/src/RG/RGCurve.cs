@@ -26,7 +26,7 @@ namespace SwUtils.RG
         public double Diameter { get { return mRadius * 2; } }
         public double Depth { get { return mDepth; } }
         public string FeatureName { get { return "Exctrude Cut"; } }
-        public HoleTypeWCF HoleType { get { return HoleTypeWCF.Simple; } }
+        public HoleTypeWCF HoleType { get { return HoleTypeWCF.SIMPLE; } }
         public double CSinkAngleDegrees { get { return 0; } }
         public bool IsThrough { get { return mIsthru; } }
         public bool IsTap { get { return false; } }

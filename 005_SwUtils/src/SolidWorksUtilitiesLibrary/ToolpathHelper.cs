@@ -25,7 +25,7 @@ namespace SwUtils
         private Vector3D mYStep;
         private Vector3D mZStep;
 
-        public ToolpathHelper(IBody2 body, SmallestBoxHelper boxHelper, ISldWorks swApp)
+        public ToolpathHelper(IBody2 body, LargestBoxHelper boxHelper, ISldWorks swApp)
         {
             Log.TraceTime("Starting ToolpathHelper");
 

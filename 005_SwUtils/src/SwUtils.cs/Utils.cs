@@ -530,7 +530,7 @@ namespace SwUtils
             return result;
         }
 
-        public static byte[] PersistantIdFromString(string str)
+        public static byte[] PersistantIdFromString(this string str)
         {
             try
             {
@@ -553,7 +553,7 @@ namespace SwUtils
             return null;
         }
 
-        public static string[] StringArrayFromString(string input)
+        public static string[] StringArrayFromString(this string input)
         {
             try
             {
@@ -955,7 +955,7 @@ namespace SwUtils
         /// <summary>
         /// Extracts colors from SeveralFeatureDefinitions and their names
         /// </summary>
-        internal static List<string> ParseSilkScreen(IEnumerable<IFeature> features)
+        internal static List<string> ParseSilkScreen(this IEnumerable<IFeature> features)
         {
             List<string> colors = new List<string>();
 
@@ -1703,7 +1703,7 @@ namespace SwUtils
             }
         }
 
-        public static IEnumerable<Triangle> Tessellate(IBody2 body)
+        public static IEnumerable<Triangle> Tessellate(this IBody2 body)
         {
             List<Triangle> stl = new List<Triangle>();
 

@@ -15,7 +15,7 @@ namespace SwUtils
         public double OriginalBodyVolume { get; private set; }
         public double ThickenedBodyVolume { get; private set; }
         public double TotalFeatureArea { get; private set; }
-        private SmallestBoxHelper BoxHelper { get; set; }
+        private LargestBoxHelper BoxHelper { get; set; }
 
         private double TOLERANCE = 0.000001;
         private double OFFSET = 0.000001;
@@ -30,7 +30,7 @@ namespace SwUtils
 
         public MachineVolumeHelper(global::SolidWorks.Interop.sldworks.ISldWorks swApp
             , IEnumerable<Vector3D> directions
-            , SmallestBoxHelper boxHelper
+            , LargestBoxHelper boxHelper
             , Dictionary<Vector3D, ParallelRayTriIntersector> rayTraceCache
             , IEnumerable<Triangle> tessellation)
         {

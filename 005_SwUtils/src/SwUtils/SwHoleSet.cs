@@ -87,7 +87,7 @@ namespace SwUtils
         {
             get
             {
-                if (PartProcessType == ProcessType.IXREMEX)
+                if (PartProcessType == ProcessType.SheetMetal)
                 {
                     if (IXREMEX_SIMPLE_HOLES.Contains(mSwType))
                     {
@@ -104,7 +104,7 @@ namespace SwUtils
 
                     return HoleTypeWCF.NONE;
                 }
-                if (PartProcessType == ProcessType.RM)
+                if (PartProcessType == ProcessType.Machining)
                 {
                     if (RM_SIMPLE_HOLES.Contains(mSwType))
                     {
@@ -292,7 +292,7 @@ namespace SwUtils
 
         int GetPointsCountFromFeatureSketch(IFeature feat)
         {
-            for (var sub = (IFeature)feat.GetFirstSubFeature(); sub != null; sub = (IFeature)feat.GetNextSubFeature())
+            for (var sub = (IFeature)feat.GetFirstSubFeature(); sub != null; sub = (IFeature)sub.GetNextSubFeature())
             {
                 var sk = (Sketch)sub.GetSpecificFeature2();
                 if (sk != null && sk.GetSketchSlotCount() == 0)

@@ -35,7 +35,7 @@ namespace SwUtils
 
         public ToolpathHelperOld(
             IBody2 body,
-            SmallestBoxHelper boxHelper,
+            LargestBoxHelper boxHelper,
             ISldWorks swApp)
 
         {
@@ -211,7 +211,7 @@ namespace SwUtils
 
         public bool IsInsideTheBody(Point3D point, ParallelRayTriIntersector tracer)
         {
-            return Utils.GetNumberOfIntersectionsFast(point, tracer, delta: 1e-06, debug: false) % 2 != 0;
+            return Utils.GetNumberOfIntersectionsFast(point, tracer, tolerance: 1e-06, negate: false) % 2 != 0;
         }
 
         private double DistanceToTheBody(Point3D point)

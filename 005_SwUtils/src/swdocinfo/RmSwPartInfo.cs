@@ -621,7 +621,7 @@ namespace SwUtils
             {
                 LogWithInfo("Error in CreateQuoteParameters, GetSolidBodiesFromPart returned null");
             }
-            var box = new SmallestBoxHelper(body, SwApp);
+            var box = new LargestBoxHelper(body, SwApp);
             mFormedSize = box.SortedBox;
             mMaterialLength = box.SortedThickenedBox.X;
             mMaterialWidth = box.SortedThickenedBox.Y;
@@ -667,7 +667,7 @@ namespace SwUtils
         {
 
             //Parse holes with the AMP way
-            ParseHoles(SwModelDoc.GetAllFeatures(true), ProcessType.ProcessComplexParts);
+            ParseHoles(SwModelDoc.GetAllFeatures(true), ProcessType.Machining);
 
             var curves = RGCurve.GetCurves(SwModelDoc, SwApp);
             mHoleCount = RGHole.AnalyzeHoles(curves, out mHoleInfo);

@@ -58,7 +58,7 @@ namespace SwUtils
                 parseMirrorFeature(feat, processType);
             }
 
-            mWizardHoles = mWizardHoles.Where(hole => hole.Diameter < 2 * Utils.Utils.MAXIMUM_HOLE_RADIUS).ToList();
+            mWizardHoles = mWizardHoles.Where(hole => hole.Diameter < 2 * Utils.MAXIMUM_HOLE_RADIUS).ToList();
 
         }
 

@@ -22,7 +22,7 @@ namespace SwUtils
         {
             get
             {
-                double newVal = Utils.Utils.MachiningMaterialMargin * 2;
+                double newVal = Utils.MachiningMaterialMargin * 2;
                 return new Size3D(this.SortedBox.X + newVal, this.SortedBox.Y + newVal, this.SortedBox.Z + newVal);
             }
         }

@@ -41,7 +41,7 @@ namespace SwUtils
         {
             try
             {
-                this.swDocInfo.LogExceptionHandler(new Exception(BuildErrorInfo(ex.Message ?? ""), ex));
+                swDocInfo.LogExceptionHandler(new Exception(BuildErrorInfo(ex.Message ?? ""), ex));
             }
             catch
             {
@@ -53,7 +53,7 @@ namespace SwUtils
         {
             try
             {
-                this.swDocInfo.LogErrorHandler(BuildErrorInfo(text));
+                swDocInfo.LogErrorHandler(BuildErrorInfo(text));
             }
             catch
             {
@@ -1750,7 +1750,7 @@ namespace SwUtils
                     base.RefreshSwReference(doc);
                 }
                 else
-                    this.swDocInfo.LogInformationHandler("Trying to restore reference to swPartDoc that was not part of the assembly");
+                    swDocInfo.LogInformationHandler("Trying to restore reference to swPartDoc that was not part of the assembly");
             }
 
         }

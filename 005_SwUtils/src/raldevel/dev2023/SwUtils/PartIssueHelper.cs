@@ -40,69 +40,69 @@ namespace SwUtils
             switch (issue)
             {
                 case part_issues.min_hole_diameter:
-                    issue_color[0] = color_utils.pl_colors["raldevel-blue"].r;
-                    issue_color[1] = color_utils.pl_colors["raldevel-blue"].g;
-                    issue_color[2] = color_utils.pl_colors["raldevel-blue"].b;
+                    issue_color[0] = color_utils.pl_colors["pl-blue"].r;
+                    issue_color[1] = color_utils.pl_colors["pl-blue"].g;
+                    issue_color[2] = color_utils.pl_colors["pl-blue"].b;
                     return issue_color;
                 case part_issues.sheet_metal_features:
-                    issue_color[0] = color_utils.pl_colors["raldevel-orange"].r;
-                    issue_color[1] = color_utils.pl_colors["raldevel-orange"].g;
-                    issue_color[2] = color_utils.pl_colors["raldevel-orange"].b;
+                    issue_color[0] = color_utils.pl_colors["pl-orange"].r;
+                    issue_color[1] = color_utils.pl_colors["pl-orange"].g;
+                    issue_color[2] = color_utils.pl_colors["pl-orange"].b;
                     return issue_color;
                 case part_issues.lofted_bends:
-                    issue_color[0] = color_utils.pl_colors["raldevel-green"].r;
-                    issue_color[1] = color_utils.pl_colors["raldevel-green"].g;
-                    issue_color[2] = color_utils.pl_colors["raldevel-green"].b;
+                    issue_color[0] = color_utils.pl_colors["pl-green"].r;
+                    issue_color[1] = color_utils.pl_colors["pl-green"].g;
+                    issue_color[2] = color_utils.pl_colors["pl-green"].b;
                     return issue_color;
                 case part_issues.form_tooling:
-                    issue_color[0] = color_utils.pl_colors["raldevel-lt-yellow"].r;
-                    issue_color[1] = color_utils.pl_colors["raldevel-lt-yellow"].g;
-                    issue_color[2] = color_utils.pl_colors["raldevel-lt-yellow"].b;
+                    issue_color[0] = color_utils.pl_colors["pl-lt-yellow"].r;
+                    issue_color[1] = color_utils.pl_colors["pl-lt-yellow"].g;
+                    issue_color[2] = color_utils.pl_colors["pl-lt-yellow"].b;
                     return issue_color;
                 case part_issues.swept_flange:
-                    issue_color[0] = color_utils.pl_colors["raldevel-red"].r;
-                    issue_color[1] = color_utils.pl_colors["raldevel-red"].g;
-                    issue_color[2] = color_utils.pl_colors["raldevel-red"].b;
+                    issue_color[0] = color_utils.pl_colors["pl-red"].r;
+                    issue_color[1] = color_utils.pl_colors["pl-red"].g;
+                    issue_color[2] = color_utils.pl_colors["pl-red"].b;
                     return issue_color;
                 case part_issues.open_hems_and_bend:
-                    issue_color[0] = color_utils.pl_colors["raldevel-dk-blue"].r;
-                    issue_color[1] = color_utils.pl_colors["raldevel-dk-blue"].g;
-                    issue_color[2] = color_utils.pl_colors["raldevel-dk-blue"].b;
+                    issue_color[0] = color_utils.pl_colors["pl-dk-blue"].r;
+                    issue_color[1] = color_utils.pl_colors["pl-dk-blue"].g;
+                    issue_color[2] = color_utils.pl_colors["pl-dk-blue"].b;
                     return issue_color;
                 case part_issues.thickness_uniform:
-                    issue_color[0] = color_utils.pl_colors["raldevel-yellow"].r;
-                    issue_color[1] = color_utils.pl_colors["raldevel-yellow"].g;
-                    issue_color[2] = color_utils.pl_colors["raldevel-yellow"].b;
+                    issue_color[0] = color_utils.pl_colors["pl-yellow"].r;
+                    issue_color[1] = color_utils.pl_colors["pl-yellow"].g;
+                    issue_color[2] = color_utils.pl_colors["pl-yellow"].b;
                     return issue_color;
                 case part_issues.cross_break:
-                    issue_color[0] = color_utils.pl_colors["raldevel-teal"].r;
-                    issue_color[1] = color_utils.pl_colors["raldevel-teal"].g;
-                    issue_color[2] = color_utils.pl_colors["raldevel-teal"].b;
+                    issue_color[0] = color_utils.pl_colors["pl-teal"].r;
+                    issue_color[1] = color_utils.pl_colors["pl-teal"].g;
+                    issue_color[2] = color_utils.pl_colors["pl-teal"].b;
                     return issue_color;
                 case part_issues.holes_near_bends:
-                    issue_color[0] = color_utils.pl_colors["raldevel-deep-blue"].r;
-                    issue_color[1] = color_utils.pl_colors["raldevel-deep-blue"].g;
-                    issue_color[2] = color_utils.pl_colors["raldevel-deep-blue"].b;
+                    issue_color[0] = color_utils.pl_colors["pl-deep-blue"].r;
+                    issue_color[1] = color_utils.pl_colors["pl-deep-blue"].g;
+                    issue_color[2] = color_utils.pl_colors["pl-deep-blue"].b;
                     return issue_color;
                 case part_issues.single_body:
-                    issue_color[0] = color_utils.pl_colors["raldevel-grn-yellow"].r;
-                    issue_color[1] = color_utils.pl_colors["raldevel-grn-yellow"].g;
-                    issue_color[2] = color_utils.pl_colors["raldevel-grn-yellow"].b;
+                    issue_color[0] = color_utils.pl_colors["pl-grn-yellow"].r;
+                    issue_color[1] = color_utils.pl_colors["pl-grn-yellow"].g;
+                    issue_color[2] = color_utils.pl_colors["pl-grn-yellow"].b;
                     return issue_color;
                 case part_issues.circular_bends:
-                    issue_color[0] = color_utils.pl_colors["raldevel-dk-green"].r;
-                    issue_color[1] = color_utils.pl_colors["raldevel-dk-green"].g;
-                    issue_color[2] = color_utils.pl_colors["raldevel-dk-green"].b;
+                    issue_color[0] = color_utils.pl_colors["pl-dk-green"].r;
+                    issue_color[1] = color_utils.pl_colors["pl-dk-green"].g;
+                    issue_color[2] = color_utils.pl_colors["pl-dk-green"].b;
                     return issue_color;
                 case part_issues.gussets:
-                    issue_color[0] = color_utils.pl_colors["raldevel-med-blue"].r;
-                    issue_color[1] = color_utils.pl_colors["raldevel-med-blue"].g;
-                    issue_color[2] = color_utils.pl_colors["raldevel-med-blue"].b;
+                    issue_color[0] = color_utils.pl_colors["pl-med-blue"].r;
+                    issue_color[1] = color_utils.pl_colors["pl-med-blue"].g;
+                    issue_color[2] = color_utils.pl_colors["pl-med-blue"].b;
                     return issue_color;
                 case part_issues.jog_feature:
-                    issue_color[0] = color_utils.pl_colors["raldevel-lt-green"].r;
-                    issue_color[1] = color_utils.pl_colors["raldevel-lt-green"].g;
-                    issue_color[2] = color_utils.pl_colors["raldevel-lt-green"].b;
+                    issue_color[0] = color_utils.pl_colors["pl-lt-green"].r;
+                    issue_color[1] = color_utils.pl_colors["pl-lt-green"].g;
+                    issue_color[2] = color_utils.pl_colors["pl-lt-green"].b;
                     return issue_color;
                 default:
                     return default_color;

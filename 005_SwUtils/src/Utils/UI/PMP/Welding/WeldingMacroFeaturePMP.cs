@@ -5,7 +5,7 @@ namespace SwUtils.UI.PMP
     using SwUtils.MacroFeature;
     using System;
     using System.Collections.Generic;
-    using Utils;
+    using global::Utils;
 
     public class WeldingMacroFeaturePMP
     {
