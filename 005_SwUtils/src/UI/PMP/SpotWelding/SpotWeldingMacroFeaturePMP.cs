@@ -2,7 +2,9 @@ namespace SwUtils.UI.PMP
 {
     using SolidWorks.Interop.sldworks;
     using SolidWorks.Interop.swconst;
+    using SwUtils.MacroFeature;
     using System;
+    using global::Utils;
 
     public class SpotWeldingMacroFeaturePMP
     {
@@ -31,6 +33,48 @@ namespace SwUtils.UI.PMP
             CreatePropertyManagerPage();
         }
 
+        public void Show(IFeature macroFeature)
+        {
+            mEditMacroFeature = macroFeature;
+            var doc = mSwApp.IActiveDoc2;
+            if (doc.SketchManager.ActiveSketch == null)
+                doc.InsertSketch2(true);
+
+            mMouse = (doc.ActiveView as ModelView).GetMouse();
+            mMouse.MouseLBtnUpNotify += _Mouse_MouseLBtnUpNotify;
+            mPreview = new SpotWeldPreview(mSwApp);
+
+            mPropertyPage.Show();
+        }
+
+        public void AfterClose(int /*swPropertyManagerPageCloseReasons_e*/ reason)
+        {
+            // Closed by another command (e.g. a sketch tool): show the page again on the next click
+            mAutoShowPM = reason != (int)swPropertyManagerPageCloseReasons_e.swPropertyManagerPageClose_Okay &&
+                reason != (int)swPropertyManagerPageCloseReasons_e.swPropertyManagerPageClose_Cancel;
+            if (mAutoShowPM)
+                return;
+
+            try
+            {
+                mMouse.MouseLBtnUpNotify -= _Mouse_MouseLBtnUpNotify;
+                mPreview.Dispose();
+
+                var doc = mSwApp.IActiveDoc2;
+                var sketch = doc.SketchManager.ActiveSketch as IFeature;
+                if (sketch != null)
+                    doc.InsertSketch2(true);
+
+                if (reason == (int)swPropertyManagerPageCloseReasons_e.swPropertyManagerPageClose_Okay && sketch != null)
+                    if (this.mEditMacroFeature == null)
+                        MacroFeatureMgr.InsertSpotWeldingMacroFeature(mSwApp, sketch.Name, "SKETCH");
+                    else
+                        MacroFeatureMgr.ModifySpotWeldingMacroFeature(mSwApp, sketch.Name, "SKETCH", this.mEditMacroFeature);
+                doc.ClearSelection();
+            }
+            catch (Exception ex)
+            { Log.Trace(ex); }
+        }
         #endregion
 
         #region "Methods"
@@ -76,6 +120,11 @@ namespace SwUtils.UI.PMP
 
         private int _Mouse_MouseLBtnUpNotify(int X, int Y, int WParam)
         {
+            if (mAutoShowPM)
+            {
+                mAutoShowPM = false;
+                mPropertyPage.Show();
+            }
             return 0;
         }
     }
