@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Interop;
 using Interop.DocumentValidation;
 using Interop.Interfaces;
@@ -96,11 +95,11 @@ namespace SwUtils
 
         protected virtual void PrintInfo()
         {
-            LogInformationHandler(GetType().Name + " : " + DocumentType + " " + Name);
-            foreach (var error in ParseErrors ?? Enumerable.Empty<ValidationError>())
-            {
-                LogInformationHandler("ParseError             : " + error);
-            }
+            LogInformationHandler(GetType().Name + " : Start ");
+            LogInformationHandler("Name                   : " + Name);
+            LogInformationHandler("DocumentType           : " + DocumentType);
+            LogInformationHandler("Path                   : " + SwModelDoc?.GetPathName());
+            LogInformationHandler("Component              : " + Component?.Name2);
         }
     }
 }
