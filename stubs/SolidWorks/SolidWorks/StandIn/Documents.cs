@@ -396,10 +396,9 @@ namespace SolidWorks.StandIn
         public void Insert3DSketch(bool UpdateEditRebuild)
         {
             if (Active != null) { Active = null; return; }
-            var f = new FeatureImpl(doc, "3DSketch" + (doc.Features.Count(x => x.TypeName == "3DProfileFeature") + 1), "3DProfileFeature");
-            f.Sketch = new SketchImpl(f) { Is3DSketch = true };
+            var f = new SketchImpl(doc, "3DSketch" + (doc.Features.Count(x => x.TypeName == "3DProfileFeature") + 1), "3DProfileFeature") { Is3DSketch = true };
             doc.Features.Add(f); doc.Dirty = true;
-            Active = f.Sketch;
+            Active = f;
         }
         public SketchPoint CreatePoint(double X, double Y, double Z)
         {

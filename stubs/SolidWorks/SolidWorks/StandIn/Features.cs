@@ -11,14 +11,15 @@ using SolidWorks.Interop.swconst;
 
 namespace SolidWorks.StandIn
 {
-    internal sealed class FeatureImpl : Ent, Feature
+    internal class FeatureImpl : Ent, Feature
     {
         internal readonly DocImpl Doc; internal string TypeName, OldTypeName;
         internal readonly List<FeatureImpl> Subs = new List<FeatureImpl>();
         internal readonly List<FaceImpl> Faces = new List<FaceImpl>();
         internal readonly List<string> ParentNames = new List<string>();
         internal readonly HashSet<string> SuppressedIn = new HashSet<string>(); // configuration names, or "*" for all
-        internal FeatureImpl Owner; internal object Definition; internal BodyImpl Body; internal SketchImpl Sketch;
+        internal FeatureImpl Owner; internal object Definition; internal BodyImpl Body;
+        internal SketchImpl Sketch => this as SketchImpl;
         internal bool RolledBack; internal int ErrorCode; internal bool Warning; internal XElement Source;
         internal FeatureImpl(DocImpl doc, string name, string type) { Doc = doc; Name = name; TypeName = type; }
         internal override DocImpl OwnerDoc => Doc;
@@ -202,15 +203,15 @@ namespace SolidWorks.StandIn
         public double OffsetDistance { get => D("OffsetDistance"); set => Set("OffsetDistance", value); }
     }
 
-    // A sketch: points and lines in its own coordinates, placed in the model by ToModel.
-    internal sealed class SketchImpl : Sketch
+    // A sketch feature (as in SolidWorks, one object is both): points and lines in its own coordinates, placed by ToModel.
+    internal sealed class SketchImpl : FeatureImpl, Sketch
     {
-        internal readonly FeatureImpl Feature;
+        internal FeatureImpl Feature => this;
         internal readonly List<SketchPointImpl> Points = new List<SketchPointImpl>();
         internal readonly List<SketchLineImpl> Lines = new List<SketchLineImpl>();
         internal readonly List<SketchRelationImpl> Relations = new List<SketchRelationImpl>();
         internal Xf ToModel = Xf.Identity; internal bool Is3DSketch; internal int Slots; internal object Reference;
-        internal SketchImpl(FeatureImpl f) { Feature = f; }
+        internal SketchImpl(DocImpl doc, string name, string type) : base(doc, name, type) { }
         public MathTransform ModelToSketchTransform { get => new MathTransformImpl(ToModel.Inverse()); set => ToModel = ((MathTransformImpl)value).X.Inverse(); }
         public bool Is3D() => Is3DSketch;
         public object GetSketchPoints2() => Points.Cast<object>().ToArray();

@@ -86,7 +86,9 @@ namespace SolidWorks.StandIn
 
         static FeatureImpl Feature(DocImpl doc, FeatureImpl owner, XElement e, Dictionary<string, Builder> builders, List<Action> late)
         {
-            var f = new FeatureImpl(doc, (string)e.Attribute("name"), (string)e.Attribute("type") ?? "") { Owner = owner, Source = e };
+            var sk = e.Element("sketch");
+            var f = sk != null ? new SketchImpl(doc, (string)e.Attribute("name"), (string)e.Attribute("type") ?? "") : new FeatureImpl(doc, (string)e.Attribute("name"), (string)e.Attribute("type") ?? "");
+            f.Owner = owner; f.Source = e;
             f.OldTypeName = (string)e.Attribute("typeName");
             var sup = (string)e.Attribute("suppressed");
             if (sup != null) foreach (var c in sup.Split(',').Select(s => s.Trim())) if (c.ToLower() != "false") f.SuppressedIn.Add(c.ToLower() == "true" ? "*" : c);
@@ -96,10 +98,9 @@ namespace SolidWorks.StandIn
             f.ParentNames.AddRange(((string)e.Attribute("parents") ?? "").Split(',').Select(s => s.Trim()).Where(s => s.Length > 0));
             f.Definition = Data(f, e.Element("data"));
 
-            var sk = e.Element("sketch");
             if (sk != null)
             {
-                var s = f.Sketch = new SketchImpl(f) { Is3DSketch = (bool?)sk.Attribute("threeD") == true, Slots = (int?)sk.Attribute("slots") ?? 0 };
+                var s = f.Sketch; s.Is3DSketch = (bool?)sk.Attribute("threeD") == true; s.Slots = (int?)sk.Attribute("slots") ?? 0;
                 V3 n = P(sk, "normal", new V3(0, 0, 1)).Unit(), x = P(sk, "xDir", n.AnyPerpendicular()).Unit();
                 s.ToModel = new Xf(x, n.Cross(x), n, P(sk, "origin"));
                 foreach (var pe in sk.Elements("point"))
