@@ -111,15 +111,16 @@ namespace SolidWorks.StandIn
             Body.Mass.Add(MassPart.Cylinder(c, a, r, h, 1));
         }
 
-        // the wall (hole: facing the axis; boss: facing away) with its end circles; the far end closes on a face there or a disk
+        // the wall (hole: facing the axis; boss: facing away) with its end circles; the far end closes on a face there or a disk.
+        // A wall's surface has its origin halfway along it (the axial parameter runs from -h/2 to h/2) and its normal away from the axis.
         void Cylinder(V3 c, V3 a, double r, double h, FaceImpl start, bool boss)
         {
             var e1 = a.AnyPerpendicular();
             var c0 = Circle(new CircleGeom(c, a, r, e1)); var c1 = Circle(new CircleGeom(c + a * h, a, r, e1));
             if (start != null) AddLoop(start, c0);
             var end = boss ? null : FaceAt(c + a * h);
-            var wall = Face(new RevGeom(c, a, r, e1), boss, new List<(EdgeImpl, bool)> { (c0, true) }, new List<(EdgeImpl, bool)> { (c1, false) });
-            wall.U0 = 0; wall.U1 = 2 * Math.PI; wall.V0 = 0; wall.V1 = h;
+            var wall = Face(new RevGeom(c + a * (h / 2), a, r, e1), boss, new List<(EdgeImpl, bool)> { (c0, true) }, new List<(EdgeImpl, bool)> { (c1, false) });
+            wall.U0 = 0; wall.U1 = 2 * Math.PI; wall.V0 = -h / 2; wall.V1 = h / 2;
             if (end != null) AddLoop(end, c1);
             else { var n = boss ? a : -a; Face(new PlaneGeom(c + a * h, n, e1), true, new List<(EdgeImpl, bool)> { (c1, a.Dot(n) > 0) }); }
         }
@@ -128,8 +129,8 @@ namespace SolidWorks.StandIn
         {
             a = a.Unit(); var e1 = a.AnyPerpendicular();
             var c0 = Circle(new CircleGeom(c, a, r, e1)); var c1 = Circle(new CircleGeom(c + a * h, a, r, e1));
-            var wall = Face(new RevGeom(c, a, r, e1), true, new List<(EdgeImpl, bool)> { (c0, true) }, new List<(EdgeImpl, bool)> { (c1, false) });
-            wall.U0 = 0; wall.U1 = 2 * Math.PI; wall.V0 = 0; wall.V1 = h;
+            var wall = Face(new RevGeom(c + a * (h / 2), a, r, e1), true, new List<(EdgeImpl, bool)> { (c0, true) }, new List<(EdgeImpl, bool)> { (c1, false) });
+            wall.U0 = 0; wall.U1 = 2 * Math.PI; wall.V0 = -h / 2; wall.V1 = h / 2;
             Face(new PlaneGeom(c, -a, e1), true, new List<(EdgeImpl, bool)> { (c0, false) });
             Face(new PlaneGeom(c + a * h, a, e1), true, new List<(EdgeImpl, bool)> { (c1, true) });
             Body.Mass.Add(MassPart.Cylinder(c, a, r, h, 1));
@@ -150,9 +151,9 @@ namespace SolidWorks.StandIn
             CircleGeom i0 = new CircleGeom(p, a, ri, s), i1 = new CircleGeom(p + a * w, a, ri, s), o0 = new CircleGeom(p, a, ro, s), o1 = new CircleGeom(p + a * w, a, ro, s);
             var ai0 = Arc(i0, 0, th); var ai1 = Arc(i1, 0, th); var ao0 = Arc(o0, 0, th); var ao1 = Arc(o1, 0, th);
             V3 pi0 = i0.At(0), pi1 = i1.At(0), po0 = o0.At(0), po1 = o1.At(0), qi0 = i0.At(th), qi1 = i1.At(th), qo0 = o0.At(th), qo1 = o1.At(th);
-            var inner = Face(new RevGeom(p, a, ri, s), false, Loop((ai0, true), L(qi0, qi1), (ai1, false), L(pi1, pi0)));
-            var outer = Face(new RevGeom(p, a, ro, s), true, Loop((ao0, true), L(qo0, qo1), (ao1, false), L(po1, po0)));
-            foreach (var f in new[] { inner, outer }) { f.U0 = 0; f.U1 = th; f.V0 = 0; f.V1 = w; }
+            var inner = Face(new RevGeom(p + a * (w / 2), a, ri, s), false, Loop((ai0, true), L(qi0, qi1), (ai1, false), L(pi1, pi0)));
+            var outer = Face(new RevGeom(p + a * (w / 2), a, ro, s), true, Loop((ao0, true), L(qo0, qo1), (ao1, false), L(po1, po0)));
+            foreach (var f in new[] { inner, outer }) { f.U0 = 0; f.U1 = th; f.V0 = -w / 2; f.V1 = w / 2; }
             Face(new PlaneGeom(p, -a, s), true, Loop((ai0, true), L(qi0, qo0), (ao0, false), L(po0, pi0)));
             Face(new PlaneGeom(p + a * w, a, s), true, Loop((ai1, true), L(qi1, qo1), (ao1, false), L(po1, pi1)));
             var mid = (s * Math.Cos(th) + a.Cross(s) * Math.Sin(th));

@@ -355,7 +355,9 @@ namespace SolidWorks.StandIn
         }
     }
 
-    internal sealed class BodyImpl : Body2, Body
+    // public (its members are the interfaces'): Mono wraps only objects of public classes in a DispatchWrapper,
+    // and the project hands bodies to RayIntersections so wrapped
+    public sealed class BodyImpl : Body2, Body
     {
         internal DocImpl Doc; internal string Name; internal int Type;
         internal readonly List<FaceImpl> Faces = new List<FaceImpl>();
