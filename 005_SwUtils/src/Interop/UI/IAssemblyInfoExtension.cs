@@ -19,7 +19,7 @@ namespace Interop.UI
             {
                 text.AppendLine(part.Name + ":");
                 foreach (var error in part.ParseErrors)
-                    text.AppendLine("    " + error.ErrorType);
+                    text.AppendLine("    " + error);
             }
             if (text.Length == 0)
                 return;
