@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -10,7 +11,7 @@ namespace Interop.UI
     public static class IAssemblyInfoExtension
     {
         /// <summary>
-        /// Shows the validation errors of the assembly's parts in a message box owned by the parent window.
+        /// Shows the validation errors of the assembly's parts in a small dialog owned by the parent window.
         /// </summary>
         public static void ShowErrors(this IAssemblyInfo info, IntPtr parentHandle)
         {
@@ -24,7 +25,15 @@ namespace Interop.UI
             if (text.Length == 0)
                 return;
 
-            MessageBox.Show(new Win32Window(parentHandle), text.ToString(), "Validation errors", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            using (Form form = new Form { Text = "Validation errors", ClientSize = new Size(400, 250), StartPosition = FormStartPosition.CenterParent,
+                MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
+            {
+                Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+                form.Controls.Add(new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Dock = DockStyle.Fill, Text = text.ToString() });
+                form.Controls.Add(ok);
+                form.AcceptButton = ok;
+                form.ShowDialog(new Win32Window(parentHandle));
+            }
         }
     }
 }
