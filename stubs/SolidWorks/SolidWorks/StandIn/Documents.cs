@@ -62,11 +62,14 @@ namespace SolidWorks.StandIn
             var feats = Selection.Objects().OfType<FeatureImpl>().ToList();
             foreach (var f in feats) f.SetSuppressed(ActiveConfiguration?.Name, on);
             if (feats.Count > 0) Dirty = true;
+            Regenerate();
             return feats.Count > 0;
         }
         // a rebuild regenerates the macro features (the only features whose result the stand-in does not hold)
+        internal void Regenerate() { foreach (var b in AllBodies()) b.Regenerate(ActiveConfiguration?.Name); }
         public bool EditRebuild3()
         {
+            Regenerate();
             bool ok = true;
             foreach (var f in AllFeatures().Where(f => f.Definition is MacroFeatureDataImpl && !f.IsSuppressedIn(ActiveConfiguration?.Name)).ToList())
                 ok &= f.Regenerate();
@@ -78,7 +81,7 @@ namespace SolidWorks.StandIn
         public bool ShowConfiguration2(string ConfigurationName)
         {
             var c = Configurations.FirstOrDefault(x => x.Name == ConfigurationName);
-            if (c != null) ActiveConfiguration = c;
+            if (c != null) { ActiveConfiguration = c; Regenerate(); }
             return c != null;
         }
         // views: the orientation is kept; nothing is drawn

@@ -26,6 +26,8 @@
 //                                                start by angle, along axis for width; it joins plates whose ends meet its ends
 //       <feature .../>                           sub-features
 //     </feature>
+//                                                the geometry of a FlatPattern feature is the flat state of its body: with
+//                                                the flat pattern unsuppressed the body has it, its fixed face kept
 //     <component name="block-1" file="block.xml" config="Default" offset="x y z" transform="12 numbers" suppressed="true" hidden="true"/>
 //                                                assemblies: file relative to this one; transform as MathTransform.ArrayData
 //   </part>
@@ -66,9 +68,39 @@ namespace SolidWorks.StandIn
             var late = new List<Action>();   // references to faces, resolved once all geometry is built
             foreach (var f in root.Elements("feature")) doc.Features.Add(Feature(doc, null, f, builders, late));
             foreach (var a in late) a();
+            if (part != null) JoinFlatStates(part, builders);
             if (doc is AssemblyDocImpl asm)
                 foreach (var c in root.Elements("component")) asm.Components.Add(Component(app, asm, null, c, Path.GetDirectoryName(path)));
             return doc;
+        }
+
+        // a flat pattern's geometry is the flat state of the body it names: the fixed face (FixedFace: a point on it)
+        // becomes one face of both states
+        static void JoinFlatStates(PartDocImpl part, Dictionary<string, Builder> builders)
+        {
+            foreach (var kv in builders.Where(k => k.Key.EndsWith("#flat")).ToList())
+            {
+                BodyImpl flat = kv.Value.Body, body = builders[kv.Key.Substring(0, kv.Key.Length - 5)].Body;
+                var fp = flat.Faces.Select(f => f.Feature).FirstOrDefault(f => f?.Definition is FlatPatternDataImpl);
+                var at = V3.From(Numbers(fp?.Definition is FlatPatternDataImpl d ? d.Values.TryGetValue("FixedFace", out var v) ? v : null : null));
+                FaceImpl shared = body.Faces.FirstOrDefault(f => f.Plane != null && (f.Plane.Closest(at) - at).Length < 1e-7 && f.Contains(at)),
+                    flatFace = flat.Faces.FirstOrDefault(f => f.Plane != null && (f.Plane.Closest(at) - at).Length < 1e-7 && f.Contains(at));
+                var formed = body.Capture();
+                if (shared != null && flatFace != null)
+                {
+                    foreach (var l in flatFace.Loops) l.Face = shared;
+                    flat.Faces[flat.Faces.IndexOf(flatFace)] = shared;
+                    fp.Faces.Remove(flatFace);
+                }
+                var flatState = flat.Capture();
+                if (shared != null && flatFace != null) { flatState.Loops.Remove(shared); flatState.Loops[shared] = flatFace.Loops.ToList(); }
+                foreach (var f in flatState.Faces.Where(f => f != shared)) f.Body = body;
+                foreach (var e in flatState.Edges) e.Body = body;
+                foreach (var x in flatState.Vertices) x.Body = body;
+                body.Formed = formed; body.Flat = flatState; body.FlatBy = fp;
+                part.Bodies.Remove(flat);
+                body.Regenerate(part.ActiveConfiguration?.Name);
+            }
         }
 
         static Builder Body(PartDocImpl part, Dictionary<string, Builder> builders, string name, XElement decl = null)
@@ -122,7 +154,7 @@ namespace SolidWorks.StandIn
 
             foreach (var g in e.Elements().Where(x => new[] { "box", "plate", "hole", "boss", "bend" }.Contains(x.Name.LocalName)))
             {
-                var b = Body(doc as PartDocImpl, builders, (string)g.Attribute("body"));
+                var b = Body(doc as PartDocImpl, builders, ((string)g.Attribute("body") ?? "Body1") + (f.Definition is FlatPatternDataImpl ? "#flat" : ""));
                 b.Feature = f; f.Body = f.Body ?? b.Body;
                 switch (g.Name.LocalName)
                 {

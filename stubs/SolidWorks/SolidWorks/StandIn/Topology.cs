@@ -367,6 +367,28 @@ namespace SolidWorks.StandIn
         internal Xf Frame;                 // where a modeler primitive's own frame was placed
         internal double[] Material; internal bool Hidden, Shown;
 
+        // A sheet-metal body has a formed and a flat state (the flat pattern unsuppressed); the fixed face is one face
+        // in both, with the loops of each state.
+        internal sealed class State
+        {
+            internal List<FaceImpl> Faces; internal List<EdgeImpl> Edges; internal List<VertexImpl> Vertices; internal List<MassPart> Mass;
+            internal Dictionary<FaceImpl, List<LoopImpl>> Loops;
+        }
+        internal State Formed, Flat; internal FeatureImpl FlatBy;
+        internal State Capture() => new State { Faces = Faces.ToList(), Edges = Edges.ToList(), Vertices = Vertices.ToList(), Mass = Mass.ToList(),
+            Loops = Faces.ToDictionary(f => f, f => f.Loops.ToList()) };
+        internal void Use(State s)
+        {
+            Faces.Clear(); Faces.AddRange(s.Faces); Edges.Clear(); Edges.AddRange(s.Edges);
+            Vertices.Clear(); Vertices.AddRange(s.Vertices); Mass.Clear(); Mass.AddRange(s.Mass);
+            foreach (var kv in s.Loops) { kv.Key.Loops.Clear(); kv.Key.Loops.AddRange(kv.Value); }
+        }
+        // the state the flat pattern's suppression in the configuration asks for
+        internal void Regenerate(string config)
+        {
+            if (FlatBy != null) Use(FlatBy.IsSuppressedIn(config) ? Formed : Flat);
+        }
+
         internal static double[] Box(Func<V3, V3> extreme)
         {
             double[] r = new double[6];
