@@ -45,11 +45,18 @@ namespace SolidWorks.StandIn
         public ModelView IActiveView => View;
         public object MaterialPropertyValues { get => Material; set { Material = value as double[] ?? Material; Dirty = true; } }
 
-        // with a sketch open it closes it; otherwise it opens the selected sketch feature's sketch
+        // with a sketch open it closes it; otherwise it opens the selected sketch, or a new sketch on the selected planar face
         public void InsertSketch2(bool UpdateEditRebuild)
         {
             if (Sketches.Active != null) { Sketches.Active = null; return; }
-            Sketches.Active = (Selection.Objects().OfType<FeatureImpl>().FirstOrDefault())?.Sketch;
+            Sketches.Active = Selection.Objects().OfType<FeatureImpl>().FirstOrDefault()?.Sketch;
+            var face = Selection.Objects().OfType<FaceImpl>().FirstOrDefault(f => f.Plane != null);
+            if (Sketches.Active != null || face == null) return;
+            var n = face.OutwardNormal;
+            var s = new SketchImpl(this, "Sketch" + (AllFeatures().Count(f => f.TypeName == "ProfileFeature") + 1), "ProfileFeature")
+                { ToModel = new Xf(face.Plane.U, n.Cross(face.Plane.U), n, face.Plane.O), Reference = face };
+            Features.Add(s); Dirty = true;
+            Sketches.Active = s;
         }
         public void EditSketch() => Sketches.Active = Selection.Objects().OfType<FeatureImpl>().FirstOrDefault()?.Sketch ?? Sketches.Active;
         public void ClearSelection() => Selection.Clear();

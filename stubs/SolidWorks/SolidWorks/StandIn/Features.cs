@@ -96,7 +96,8 @@ namespace SolidWorks.StandIn
                 x.Add(new XElement("data", bag.Values.Select(kv => new XAttribute(kv.Key, kv.Value)),
                     (bag as MacroFeatureDataImpl)?.Parameters.Select(p => new XElement("param", new XAttribute("name", p.Key), new XAttribute("value", p.Value)))));
             if (Source == null && Sketch != null)
-                x.Add(new XElement("sketch", new XAttribute("threeD", Sketch.Is3DSketch), Sketch.Points.Where(p => !Sketch.Lines.Any(l => l.Start == p || l.End == p))
+                x.Add(new XElement("sketch", new XAttribute("threeD", Sketch.Is3DSketch), new XAttribute("origin", Sketch.ToModel.T),
+                    new XAttribute("xDir", Sketch.ToModel.R0), new XAttribute("normal", Sketch.ToModel.R2), Sketch.Points.Where(p => !Sketch.Lines.Any(l => l.Start == p || l.End == p))
                     .Select(p => new XElement("point", new XAttribute("x", p.X), new XAttribute("y", p.Y), new XAttribute("z", p.Z)))));
             x.Add(Subs.Select(s => s.ToXml()));
             return x;
