@@ -302,9 +302,11 @@ namespace SolidWorks.StandIn
     internal sealed class MassPart
     {
         public double Volume; public V3 Centroid; public double[,] Inertia = new double[3, 3]; public int Sign = 1;
+        public bool IsCylinder; public V3 Base, Axis; public double Radius, Height;   // a cylinder's shape
         public MassPart Transform(Xf x)
         {
-            var r = new MassPart { Volume = Volume * Math.Pow(x.S, 3), Centroid = x.Point(Centroid), Sign = Sign };
+            var r = new MassPart { Volume = Volume * Math.Pow(x.S, 3), Centroid = x.Point(Centroid), Sign = Sign,
+                IsCylinder = IsCylinder, Base = x.Point(Base), Axis = x.Direction(Axis), Radius = Radius * x.S, Height = Height * x.S };
             var rows = new[] { x.Direction(new V3(1, 0, 0)), x.Direction(new V3(0, 1, 0)), x.Direction(new V3(0, 0, 1)) };
             // I' = R^T I R with R's rows the images of the axes; scaled by S^5
             for (int i = 0; i < 3; i++) for (int j = 0; j < 3; j++)
@@ -326,7 +328,7 @@ namespace SolidWorks.StandIn
         public static MassPart Cylinder(V3 c, V3 axis, double r, double h, int sign)
         {
             var a = axis.Unit();
-            var m = new MassPart { Volume = Math.PI * r * r * h, Centroid = c + a * (h / 2), Sign = sign };
+            var m = new MassPart { Volume = Math.PI * r * r * h, Centroid = c + a * (h / 2), Sign = sign, IsCylinder = true, Base = c, Axis = a, Radius = r, Height = h };
             double axial = m.Volume * r * r / 2, perp = m.Volume * (3 * r * r + h * h) / 12;
             for (int i = 0; i < 3; i++) for (int j = 0; j < 3; j++) m.Inertia[i, j] = (i == j ? perp : 0) + (axial - perp) * a[i] * a[j];
             return m;
@@ -503,7 +505,8 @@ namespace SolidWorks.StandIn
         internal static BodyImpl SheetOf(FaceImpl f, Func<LoopImpl, bool> keep) => CopyOf(new[] { f }, Xf.Identity, keep, 1);
     }
 
-    // Booleans answered on bounding boxes (a kernel's work): the result bodies are boxes.
+    // Booleans answered on bounding boxes (a kernel's work): the result bodies are boxes, but for a body cut from
+    // a box that it fills, whose result is its holes.
     internal static class Booleans
     {
         internal static EnumBodies2 Run(BodyImpl a, BodyImpl b, int op, out int error)
@@ -516,7 +519,8 @@ namespace SolidWorks.StandIn
             var result = new List<BodyImpl>();
             if (op == 15901) // intersect
             {
-                if (overlap) result.Add(Make(a, lo, hi));
+                if (!overlap) { error = (int)Interop.swconst.swBodyOperationError_e.swBodyOperationEmptyResult; return null; }
+                result.Add(Make(a, lo, hi));
             }
             else if (op == 15902) // cut b from a
             {
@@ -530,7 +534,25 @@ namespace SolidWorks.StandIn
                         if (bb[i] <= ba[i] + 1e-12 && bb[i + 3] >= ba[i + 3] - 1e-12) spans++;
                         else if (bb[i] > ba[i] + 1e-12 && bb[i + 3] < ba[i + 3] - 1e-12) inside = i;
                     }
-                    if (spans == 3) { error = (int)Interop.swconst.swBodyOperationError_e.swBodyOperationEmptyResult; return null; }
+                    if (spans == 3)
+                    {
+                        // nothing of a lies outside b's box: what is left are b's holes, within a's box
+                        foreach (var h in b.Mass.Where(m => m.Sign < 0 && m.IsCylinder))
+                        {
+                            double t0 = 0, t1 = h.Height;
+                            for (int i = 0; i < 3; i++)
+                            {
+                                if (Math.Abs(h.Axis[i]) < 1e-12) continue;
+                                double u = (ba[i] - h.Base[i]) / h.Axis[i], v = (ba[i + 3] - h.Base[i]) / h.Axis[i];
+                                t0 = Math.Max(t0, Math.Min(u, v)); t1 = Math.Min(t1, Math.Max(u, v));
+                            }
+                            if (t1 - t0 < 1e-12) continue;
+                            var rod = new Builder(new BodyImpl { Doc = a.Doc, Type = a.Type, Name = a.Name }, null);
+                            rod.Rod(h.Base + h.Axis * t0, h.Axis, h.Radius, t1 - t0);
+                            result.Add(rod.Body);
+                        }
+                        return result.Count == 0 ? null : new Enumerator<Body2>(result.Cast<Body2>().ToList());   // all cut away: nothing, no error
+                    }
                     if (spans == 2 && inside >= 0)
                     {
                         var h1 = ba.Skip(3).ToArray(); h1[inside] = bb[inside];
