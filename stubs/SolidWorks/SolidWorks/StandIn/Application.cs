@@ -75,6 +75,7 @@ namespace SolidWorks.StandIn
         public MathUtility IGetMathUtility() => new MathUtilityImpl();
         public Frame IFrameObject() => new FrameImpl(this);
         public string RevisionNumber() => Revision;
+        // shown to no one: kept for the stand-in's caller (Host.Messages); no button was pressed
         public int SendMsgToUser2(string Message, int Icon, int Buttons) { Messages.Add(Message); return 0; }
         // a command of the user interface; the stand-in has no screen to capture or menu to run
         public bool RunCommand(int CommandID, string NewTitle) => false;

@@ -203,7 +203,7 @@ namespace SolidWorks.StandIn
             if (path != null && !string.Equals(path, asm.Path, StringComparison.OrdinalIgnoreCase))
             {
                 c.Doc = app.Load(path, false, out var error);
-                if (c.Doc == null) throw new FileNotFoundException("component file not found", path);
+                if (c.Doc == null) c.Suppressed = true;   // a component whose file is missing opens suppressed
             }
             c.ReferencedConfiguration = (string)e.Attribute("config") ?? c.Doc?.ActiveConfiguration?.Name;
             // the components of a sub-assembly, under this one
