@@ -128,7 +128,9 @@ namespace SolidWorks.StandIn
         public bool EnableGraphicsUpdate { get; set; } = true;
         public void GraphicsRedraw(object RectSafeArray) { }
         public Mouse GetMouse() => Mouse;
-        public event DModelViewEvents_BufferSwapNotifyEventHandler BufferSwapNotify;
+        // kept, never called: the stand-in draws no frames
+        DModelViewEvents_BufferSwapNotifyEventHandler bufferSwap;
+        public event DModelViewEvents_BufferSwapNotifyEventHandler BufferSwapNotify { add => bufferSwap += value; remove => bufferSwap -= value; }
         internal void Rotate(V3 axis) => Orientation = Orientation.Then(Xf.RotateAxis(new V3(), axis, Math.PI / 2));
     }
 
