@@ -117,7 +117,7 @@ namespace SolidWorks.StandIn
         protected int Enum<T>(string n) where T : struct => int.TryParse(S(n), out var i) ? i : System.Enum.TryParse<T>(S(n), true, out var e) ? Convert.ToInt32(e) : 0;
     }
 
-    internal sealed class MacroFeatureDataImpl : DataBag, MacroFeatureData
+    internal sealed class MacroFeatureDataImpl : DataBag, IMacroFeatureData
     {
         internal string BaseName { get => S("BaseName"); set => Values["BaseName"] = value; }
         internal string ProgId { get => S("ProgId"); set => Values["ProgId"] = value; }

@@ -36,7 +36,6 @@ namespace SolidWorks.Interop.sldworks
         void SetParameters(object ParamNames, object ParamTypes, object ParamValues);
         bool GetStringByName(string Name, out string Value);
     }
-    public interface MacroFeatureData : IMacroFeatureData { }
 
     public interface IMirrorPatternFeatureData
     {
