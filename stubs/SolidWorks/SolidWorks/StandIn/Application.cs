@@ -75,6 +75,7 @@ namespace SolidWorks.StandIn
         public MathUtility IGetMathUtility() => new MathUtilityImpl();
         public Frame IFrameObject() => new FrameImpl(this);
         public string RevisionNumber() => Revision;
+        // shown to no one: kept for the stand-in's caller (Host.Messages); no button was pressed
         public int SendMsgToUser2(string Message, int Icon, int Buttons) { Messages.Add(Message); return 0; }
         // a command of the user interface; the stand-in has no screen to capture or menu to run
         public bool RunCommand(int CommandID, string NewTitle) => false;
@@ -127,7 +128,9 @@ namespace SolidWorks.StandIn
         public bool EnableGraphicsUpdate { get; set; } = true;
         public void GraphicsRedraw(object RectSafeArray) { }
         public Mouse GetMouse() => Mouse;
-        public event DModelViewEvents_BufferSwapNotifyEventHandler BufferSwapNotify;
+        // kept, never called: the stand-in draws no frames
+        DModelViewEvents_BufferSwapNotifyEventHandler bufferSwap;
+        public event DModelViewEvents_BufferSwapNotifyEventHandler BufferSwapNotify { add => bufferSwap += value; remove => bufferSwap -= value; }
         internal void Rotate(V3 axis) => Orientation = Orientation.Then(Xf.RotateAxis(new V3(), axis, Math.PI / 2));
     }
 
