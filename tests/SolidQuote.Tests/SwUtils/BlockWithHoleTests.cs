@@ -10,23 +10,11 @@ namespace SolidQuote.Tests.SwUtils
 {
     public class BlockWithHoleTests
     {
-        // examples/models/block_with_hole.xml, found from the test's folder upwards
-        private static string ModelFile()
-        {
-            for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
-            {
-                var file = Path.Combine(dir.FullName, "examples", "models", "block_with_hole.xml");
-                if (File.Exists(file)) return file;
-            }
-            throw new FileNotFoundException("block_with_hole.xml");
-        }
-
         [Fact]
         public void OpenedBlockIsActiveWithItsSizeAndThroughHole()
         {
             var app = SolidWorks.StandIn.Host.Start();
-            int errors = 0, warnings = 0;
-            var doc = app.OpenDoc6(ModelFile(), 1, 0, "", ref errors, ref warnings);
+            var doc = Models.Open(app, "block_with_hole.xml");
 
             Assert.Same(doc, app.IActiveDoc2);
             var size = app.IActiveDoc2.GetPartSize();
