@@ -33,8 +33,10 @@ namespace SolidQuote.Tests.SwUtils
             return app;
         }
 
-        [Fact]
-        public void WeldingPageInsertsTheSelectedEdges()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void WeldingPageInsertsTheSelectedEdgesOnlyOnOk(bool okay)
         {
             var app = Open();
             var doc = app.IActiveDoc2;
@@ -43,9 +45,9 @@ namespace SolidQuote.Tests.SwUtils
             var edges = ((object[])body.GetEdges()).Cast<IEdge>().Take(2).ToList();
             edges.ForEach(e => ((IEntity)e).Select4(true, null));
 
-            Assert.True(Host.ClosePage(app, true));
+            Assert.True(Host.ClosePage(app, okay));
 
-            Assert.Equal(edges.Sum(e => e.GetLength(app)), doc.GetWeldingEdgesLength(app), 9);
+            Assert.Equal(okay ? edges.Sum(e => e.GetLength(app)) : 0, doc.GetWeldingEdgesLength(app), 9);
         }
 
         [Theory]
