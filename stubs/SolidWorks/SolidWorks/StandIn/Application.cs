@@ -79,6 +79,8 @@ namespace SolidWorks.StandIn
         public int SendMsgToUser2(string Message, int Icon, int Buttons) { Messages.Add(Message); return 0; }
         // a command of the user interface; the stand-in has no screen to capture or menu to run
         public bool RunCommand(int CommandID, string NewTitle) => false;
+        // the preview picture (an OLE IPictureDisp) SolidWorks saves in its document files; a model file holds none
+        public object GetPreviewBitmap(string FilePathName, string ConfigName) => null;
 
         public object CreatePropertyManagerPage(string Title, int Options, object Handler, ref int Errors)
         {

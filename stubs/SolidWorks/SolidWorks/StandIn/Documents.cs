@@ -166,7 +166,8 @@ namespace SolidWorks.StandIn
             {
                 file = System.IO.Path.GetFullPath(file);
                 Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
-                ToXml(System.IO.Path.GetDirectoryName(file), referenced).Save(file);
+                var x = ToXml(System.IO.Path.GetDirectoryName(file), referenced);
+                if (ModelFile.IsStep(file)) File.WriteAllText(file, ModelFile.Step(x, file)); else x.Save(file);
                 if (!copy) { Path = file; Dirty = false; }
                 return true;
             }
@@ -234,10 +235,10 @@ namespace SolidWorks.StandIn
             Bodies.Where(b => (BodyType == -1 || b.Type == BodyType) && !(BVisibleOnly && b.Hidden)).Cast<object>().ToArray();
 
         // turning a solid into sheet metal is a kernel's work; the stand-in records it as SolidWorks does in the
-        // feature tree, with the thickness of the body's thinnest extent
+        // feature tree, with the thickness of the thinnest extent of the body whose face is selected (the fixed face)
         public bool InsertBends2(double Radius, string UseBendTable, double KFactor, double BendAllowance, bool UseAutoRelief, double OffsetRatio, bool SetFlattenBends)
         {
-            var body = Bodies.FirstOrDefault(b => b.Type == 0);
+            var body = Selection.Objects().OfType<FaceImpl>().Select(f => f.Body).FirstOrDefault(b => b.Type == 0 && Bodies.Contains(b));
             if (body == null || AllFeatures().Any(f => f.TypeName.ToLower() == "sheetmetal")) return false;
             var box = (double[])body.GetBodyBox();
             var thickness = Enumerable.Range(0, 3).Min(i => box[i + 3] - box[i]);
@@ -443,7 +444,7 @@ namespace SolidWorks.StandIn
         public int Mark { get; set; }
     }
 
-    // Pack and Go: the document and the documents it references, copied into one folder.
+    // Pack and Go: the document and the documents it references, copied into one folder or one Zip file.
     internal sealed class PackAndGoImpl : PackAndGo
     {
         readonly DocImpl doc; readonly List<string> external = new List<string>(); string folder; bool flatten;
@@ -461,14 +462,21 @@ namespace SolidWorks.StandIn
             return true;
         }
         public bool SetSaveToName(bool Flatten, string FolderName) { flatten = Flatten; folder = FolderName; return !string.IsNullOrEmpty(FolderName); }
+        // into the folder named, or into the Zip file named (.zip): its documents then are written in a folder of their own first
         internal bool Save()
         {
             if (string.IsNullOrEmpty(folder)) return false;
-            Directory.CreateDirectory(folder);
+            bool zip = string.Equals(System.IO.Path.GetExtension(folder), ".zip", StringComparison.OrdinalIgnoreCase);
+            var dir = zip ? System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName()) : folder;
+            Directory.CreateDirectory(dir);
             bool ok = true;
-            foreach (var d in Docs()) ok &= d.SaveTo(System.IO.Path.Combine(folder, System.IO.Path.GetFileName(d.Path)), true, d == doc);
+            foreach (var d in Docs()) ok &= d.SaveTo(System.IO.Path.Combine(dir, System.IO.Path.GetFileName(d.Path)), true, d == doc);
             foreach (var f in external.Where(File.Exists).Where(f => !Docs().Any(d => string.Equals(d.Path, System.IO.Path.GetFullPath(f), StringComparison.OrdinalIgnoreCase))))
-                File.Copy(f, System.IO.Path.Combine(folder, System.IO.Path.GetFileName(f)), true);
+                File.Copy(f, System.IO.Path.Combine(dir, System.IO.Path.GetFileName(f)), true);
+            if (!zip) return ok;
+            if (File.Exists(folder)) File.Delete(folder);
+            System.IO.Compression.ZipFile.CreateFromDirectory(dir, folder);
+            Directory.Delete(dir, true);
             return ok;
         }
     }

@@ -31,6 +31,7 @@
 //     <component name="block-1" file="block.xml" config="Default" offset="x y z" transform="12 numbers" suppressed="true" hidden="true"/>
 //                                                assemblies: file relative to this one; transform as MathTransform.ArrayData
 //   </part>
+//   A STEP file (.step, .stp, written by SaveAs under such a name) holds this model in the DATA section of an ISO 10303-21 file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -50,7 +51,14 @@ namespace SolidWorks.StandIn
 
         internal static DocImpl Load(AppImpl app, string path)
         {
-            var root = XDocument.Load(path).Root;
+            var text = File.ReadAllText(path);
+            if (text.StartsWith("ISO-10303-21;", StringComparison.Ordinal))
+            {
+                int data = text.IndexOf("DATA;", StringComparison.Ordinal), end = text.LastIndexOf("ENDSEC;", StringComparison.Ordinal);
+                if (data < 0 || end < data) throw new InvalidDataException(path + ": a STEP file without its DATA section");
+                text = text.Substring(data + 5, end - data - 5);
+            }
+            var root = XDocument.Parse(text).Root;
             DocImpl doc = root.Name.LocalName == "part" ? new PartDocImpl(app, path)
                 : root.Name.LocalName == "assembly" ? (DocImpl)new AssemblyDocImpl(app, path)
                 : throw new InvalidDataException(path + ": the root of a model file is <part> or <assembly>");
@@ -73,6 +81,14 @@ namespace SolidWorks.StandIn
                 foreach (var c in root.Elements("component")) asm.Components.Add(Component(app, asm, null, c, Path.GetDirectoryName(path)));
             return doc;
         }
+
+        // A STEP file (.step, .stp) is a translator's work: the stand-in writes its own model into the DATA section of the
+        // ISO 10303-21 envelope (header as SolidWorks writes it) and reads it back from there.
+        internal static bool IsStep(string file) => new[] { ".step", ".stp" }.Contains(Path.GetExtension(file).ToLowerInvariant());
+        internal static string Step(XElement model, string file) => string.Join(Environment.NewLine,
+            "ISO-10303-21;", "HEADER;", "FILE_DESCRIPTION(('SolidWorks model'),'2;1');",
+            "FILE_NAME('" + Path.GetFileName(file).Replace("'", "''") + "','" + DateTime.Now.ToString("s") + "',(''),(''),'','','');",
+            "FILE_SCHEMA (('AUTOMOTIVE_DESIGN { 1 0 10303 214 1 1 1 1 }'));", "ENDSEC;", "DATA;", model.ToString(), "ENDSEC;", "END-ISO-10303-21;", "");
 
         // a flat pattern's geometry is the flat state of the body it names: the fixed face (FixedFace: a point on it)
         // becomes one face of both states

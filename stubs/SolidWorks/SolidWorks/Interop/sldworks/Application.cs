@@ -21,6 +21,7 @@ namespace SolidWorks.Interop.sldworks
         object CreatePropertyManagerPage(string Title, int Options, object Handler, ref int Errors);
         int SendMsgToUser2(string Message, int Icon, int Buttons);
         bool RunCommand(int CommandID, string NewTitle);
+        object GetPreviewBitmap(string FilePathName, string ConfigName);
     }
     public interface SldWorks : ISldWorks { }
 
