@@ -123,7 +123,6 @@ namespace SwUtils
                     {
                         string directory = Path.GetDirectoryName(doc.GetPathName());
                         pack.AddExternalDocuments(ObjectArrayToBStrWrapperArray(new object[]{Path.Combine(directory, f)}));
-                        this.SavedFiles.Add(new TempFile(Path.GetFileName(f), f));
                         Log.Trace(f);
                     }
 
@@ -136,6 +135,7 @@ namespace SwUtils
                 }
                 pack.SetSaveToName(true, this.QuoteStepFilePath);
                 doc.Extension.SavePackAndGo(pack);
+                this.SavedFiles.Add(new TempFile(doc.GetPathName(), QuoteStepFilePath));
             }
 
             this.SavedFiles = this.SavedFiles.ToList();
