@@ -89,8 +89,9 @@ namespace SolidWorks.StandIn
         // the planar face on which point p lies (inside its outer loop)
         internal FaceImpl FaceAt(V3 p) => Body.Faces.FirstOrDefault(f => f.Plane != null && Math.Abs((p - f.Plane.O).Dot(f.Plane.N)) < 1e-9 && f.Contains(p));
 
-        // a hole from centre c on a face, into the material along a, of radius r and depth (0: through to the face it meets)
-        internal void Hole(V3 c, V3 a, double r, double depth)
+        // a hole from centre c on a face, into the material along a, of radius r and depth (0: through to the face it meets);
+        // with a countersink it starts as a cone of radius csink at the face, of the included angle given (radians)
+        internal void Hole(V3 c, V3 a, double r, double depth, double csink = 0, double angle = 0)
         {
             a = a.Unit();
             var entry = FaceAt(c);
@@ -98,6 +99,18 @@ namespace SolidWorks.StandIn
             {
                 var hits = Body.Faces.Where(f => f != entry && f.Plane != null).SelectMany(f => f.Hits(c, a)).ToList();
                 depth = hits.Count == 0 ? 0 : hits.Min();
+            }
+            if (csink > r && angle > 0)
+            {
+                double h = (csink - r) / Math.Tan(angle / 2);
+                var e1 = a.AnyPerpendicular();
+                var c0 = Circle(new CircleGeom(c, a, csink, e1)); var c1 = Circle(new CircleGeom(c + a * h, a, r, e1));
+                if (entry != null) AddLoop(entry, c0);
+                // the cone narrows along a: its radius at the middle, shrinking by tan(angle / 2) per unit
+                var cone = Face(new RevGeom(c + a * (h / 2), a, (csink + r) / 2, e1, -angle / 2), false, new List<(EdgeImpl, bool)> { (c0, false) }, new List<(EdgeImpl, bool)> { (c1, true) });
+                cone.U0 = 0; cone.U1 = 2 * Math.PI; cone.V0 = -h / 2; cone.V1 = h / 2;
+                Body.Mass.Add(MassPart.Frustum(c, a, csink, r, h, -1));
+                c = c + a * h; depth -= h; entry = null;
             }
             Cylinder(c, a, r, depth, entry, false);
             Body.Mass.Add(MassPart.Cylinder(c, a, r, depth, -1));
@@ -119,7 +132,8 @@ namespace SolidWorks.StandIn
             var c0 = Circle(new CircleGeom(c, a, r, e1)); var c1 = Circle(new CircleGeom(c + a * h, a, r, e1));
             if (start != null) AddLoop(start, c0);
             var end = boss ? null : FaceAt(c + a * h);
-            var wall = Face(new RevGeom(c + a * (h / 2), a, r, e1), boss, new List<(EdgeImpl, bool)> { (c0, true) }, new List<(EdgeImpl, bool)> { (c1, false) });
+            // its loops run with the wall on their left seen from outside the material (a hole's wall faces the axis)
+            var wall = Face(new RevGeom(c + a * (h / 2), a, r, e1), boss, new List<(EdgeImpl, bool)> { (c0, boss) }, new List<(EdgeImpl, bool)> { (c1, !boss) });
             wall.U0 = 0; wall.U1 = 2 * Math.PI; wall.V0 = -h / 2; wall.V1 = h / 2;
             if (end != null) AddLoop(end, c1);
             else { var n = boss ? a : -a; Face(new PlaneGeom(c + a * h, n, e1), true, new List<(EdgeImpl, bool)> { (c1, a.Dot(n) > 0) }); }
@@ -134,6 +148,59 @@ namespace SolidWorks.StandIn
             Face(new PlaneGeom(c, -a, e1), true, new List<(EdgeImpl, bool)> { (c0, false) });
             Face(new PlaneGeom(c + a * h, a, e1), true, new List<(EdgeImpl, bool)> { (c1, true) });
             Body.Mass.Add(MassPart.Cylinder(c, a, r, h, 1));
+        }
+        // rounds the straight convex edge through p between two perpendicular planar faces with a quarter cylinder of
+        // radius r: the faces are cut back by r, the faces at the edge's ends get an arc
+        internal void Fillet(V3 p, double r)
+        {
+            var e = Body.Edges.FirstOrDefault(x => x.Curve is LineGeom && x.CoEdges.Count == 2 && (x.ClosestPoint(p) - p).Length < 1e-7)
+                ?? throw new System.IO.InvalidDataException("fillet: no edge between two faces at " + p);
+            CoEdgeImpl ca = e.CoEdges[0], cb = e.CoEdges[1];
+            FaceImpl fa = ca.Loop.Face, fb = cb.Loop.Face;
+            V3 na = fa.OutwardNormal, nb = fb.OutwardNormal, ax = na.Cross(nb).Unit();
+            var ends = new[] { e.V0, e.V1 }; var a = new VertexImpl[2]; var b = new VertexImpl[2]; var arcs = new EdgeImpl[2]; var centres = new V3[2];
+            for (int k = 0; k < 2; k++)
+            {
+                var v = ends[k];
+                centres[k] = v.P - na * r - nb * r;
+                Body.Vertices.Add(a[k] = new VertexImpl { P = v.P - nb * r, Body = Body });
+                Body.Vertices.Add(b[k] = new VertexImpl { P = v.P - na * r, Body = Body });
+                arcs[k] = new EdgeImpl { Curve = new CircleGeom(centres[k], ax, r, na), V0 = a[k], V1 = b[k], T0 = 0, T1 = Math.PI / 2, Body = Body };
+                Body.Edges.Add(arcs[k]);
+                // in the loop of the face at this end, the arc goes between the edge coming to v and the edge leaving it
+                var into = Body.Faces.Where(f => f != fa && f != fb).SelectMany(f => f.Loops).SelectMany(l => l.CoEdges)
+                    .FirstOrDefault(c => (c.Sense ? c.Edge.V1 : c.Edge.V0) == v);
+                foreach (var x in Body.Edges.Where(x => x != e && (x.V0 == v || x.V1 == v)).ToList())
+                    MoveEnd(x, v, x.CoEdges.Any(c => c.Loop.Face == fa) ? a[k] : b[k]);
+                if (into != null)
+                {
+                    bool fromA = into.Edge.CoEdges.Any(c => c.Loop.Face == fa);
+                    var arc = new CoEdgeImpl { Edge = arcs[k], Sense = fromA, Loop = into.Loop };
+                    arcs[k].CoEdges.Add(arc); into.Loop.CoEdges.Insert(into.Loop.CoEdges.IndexOf(into) + 1, arc);
+                }
+                Body.Vertices.Remove(v);
+            }
+            // the edge stays with fa, cut back; fb gets its own
+            MoveEnd(e, e.V0, a[0]); MoveEnd(e, e.V1, a[1]);
+            var eb = new EdgeImpl { Curve = new LineGeom(b[0].P, b[1].P - b[0].P), V0 = b[0], V1 = b[1], T0 = 0, T1 = (b[1].P - b[0].P).Length, Body = Body };
+            Body.Edges.Add(eb); e.CoEdges.Remove(cb); cb.Edge = eb; eb.CoEdges.Add(cb);
+            // the wall's loop runs against the faces it meets: back along fa's edge, then from a to b, along fb's edge, b to a
+            double len = (centres[1] - centres[0]).Length;
+            int i = ca.Sense ? 1 : 0;   // where fa's coedge ends
+            var wall = Face(new RevGeom((centres[0] + centres[1]) * 0.5, ax, r, na), true,
+                Loop((e, !ca.Sense), (arcs[1 - i], true), (eb, i == 1), (arcs[i], false)));
+            wall.U0 = 0; wall.U1 = Math.PI / 2; wall.V0 = -len / 2; wall.V1 = len / 2;
+            // the corner's square prism goes, the quarter disc stays
+            var pts = new[] { ends[0].P, ends[1].P, centres[0], centres[1] };
+            V3 lo = new V3(pts.Min(q => q.X), pts.Min(q => q.Y), pts.Min(q => q.Z)), hi = new V3(pts.Max(q => q.X), pts.Max(q => q.Y), pts.Max(q => q.Z));
+            Body.Mass.Add(MassPart.Box(lo, hi - lo, -1));
+            Body.Mass.Add(MassPart.Sector(centres[0].Dot(ax) < centres[1].Dot(ax) ? centres[0] : centres[1], ax, na, 0, r, Math.PI / 2, len));
+        }
+        // a straight edge's end at v moved to w
+        static void MoveEnd(EdgeImpl x, VertexImpl v, VertexImpl w)
+        {
+            if (x.V0 == v) x.V0 = w; else if (x.V1 == v) x.V1 = w; else return;
+            x.Curve = new LineGeom(x.V0.P, x.V1.P - x.V0.P); x.T0 = 0; x.T1 = (x.V1.P - x.V0.P).Length;
         }
         void AddLoop(FaceImpl f, EdgeImpl circle)
         {

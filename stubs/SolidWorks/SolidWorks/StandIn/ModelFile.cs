@@ -19,7 +19,10 @@
 //       </sketch>
 //       <box min="x y z" size="dx dy dz" body="Body1"/>      the geometry the feature makes (its faces belong to it);
 //       <plate min="x y z" size="dx dy dz"/>                 body: which body (default Body1)
-//       <hole center="x y z" axis="x y z" radius="r" depth="d"/>      from a face along axis into the material; no depth: through
+//       <hole center="x y z" axis="x y z" radius="r" depth="d"/>      from a face along axis into the material; no depth: through;
+//                                                csink="r" angle="90": countersunk, a cone from radius csink at the face
+//       <rod center="x y z" axis="x y z" radius="r" height="h"/>      a closed cylinder (a body of its own or the first of one)
+//       <fillet at="x y z" radius="r"/>          rounds the convex edge through the point between two perpendicular planar faces
 //       <boss center="x y z" axis="x y z" radius="r" height="h"/>     standing on a face along axis
 //       <bend center="x y z" axis="x y z" start="x y z" radius="inner r" thickness="t" angle="90" width="w"/>
 //                                                a ring sector about the axis line through center, from the radial direction
@@ -152,14 +155,16 @@ namespace SolidWorks.StandIn
                 if (sk.Attribute("on") != null) { var at = P(sk, "on"); late.Add(() => s.Reference = doc.FaceAt(at)); }
             }
 
-            foreach (var g in e.Elements().Where(x => new[] { "box", "plate", "hole", "boss", "bend" }.Contains(x.Name.LocalName)))
+            foreach (var g in e.Elements().Where(x => new[] { "box", "plate", "hole", "boss", "bend", "rod", "fillet" }.Contains(x.Name.LocalName)))
             {
                 var b = Body(doc as PartDocImpl, builders, ((string)g.Attribute("body") ?? "Body1") + (f.Definition is FlatPatternDataImpl ? "#flat" : ""));
                 b.Feature = f; f.Body = f.Body ?? b.Body;
                 switch (g.Name.LocalName)
                 {
                     case "box": case "plate": b.Box(P(g, "min"), P(g, "size")); break;
-                    case "hole": b.Hole(P(g, "center"), P(g, "axis"), D(g, "radius"), D(g, "depth")); break;
+                    case "hole": b.Hole(P(g, "center"), P(g, "axis"), D(g, "radius"), D(g, "depth"), D(g, "csink"), Deg(g, "angle")); break;
+                    case "rod": b.Rod(P(g, "center"), P(g, "axis"), D(g, "radius"), D(g, "height")); break;
+                    case "fillet": b.Fillet(P(g, "at"), D(g, "radius")); break;
                     case "boss": b.Boss(P(g, "center"), P(g, "axis"), D(g, "radius"), D(g, "height")); break;
                     case "bend": b.Bend(P(g, "center"), P(g, "axis"), P(g, "start"), D(g, "radius"), D(g, "thickness"), Deg(g, "angle"), D(g, "width")); break;
                 }

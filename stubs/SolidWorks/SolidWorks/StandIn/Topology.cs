@@ -333,6 +333,21 @@ namespace SolidWorks.StandIn
             for (int i = 0; i < 3; i++) for (int j = 0; j < 3; j++) m.Inertia[i, j] = (i == j ? perp : 0) + (axial - perp) * a[i] * a[j];
             return m;
         }
+        // a cone's frustum from radius r0 at c to r1 at height h along the axis; the inertia summed over thin discs
+        public static MassPart Frustum(V3 c, V3 axis, double r0, double r1, double h, int sign)
+        {
+            var a = axis.Unit(); double s = r0 * r0 + r0 * r1 + r1 * r1, zc = h * (r0 * r0 + 2 * r0 * r1 + 3 * r1 * r1) / (4 * s);
+            var m = new MassPart { Volume = Math.PI * h * s / 3, Centroid = c + a * zc, Sign = sign };
+            double axial = 0, perp = 0, sum = 0, dz = h / 64;
+            for (int i = 0; i < 64; i++)
+            {
+                double z = (i + 0.5) * dz, r = r0 + (r1 - r0) * z / h, dm = Math.PI * r * r * dz;
+                sum += dm; axial += dm * r * r / 2; perp += dm * (r * r / 4 + (z - zc) * (z - zc));
+            }
+            axial *= m.Volume / sum; perp *= m.Volume / sum;
+            for (int i = 0; i < 3; i++) for (int j = 0; j < 3; j++) m.Inertia[i, j] = (i == j ? perp : 0) + (axial - perp) * a[i] * a[j];
+            return m;
+        }
         // a ring sector: inner radius ri, outer ro, from direction s by angle th about axis a through p, width w along a
         public static MassPart Sector(V3 p, V3 a, V3 s, double ri, double ro, double th, double w)
         {
