@@ -14,6 +14,7 @@ using Xunit;
 namespace SolidQuote.Tests.SwUtils
 {
     // S4: the hardware dialog of a machined assembly moves the hardware the user chooses to the parts to quote.
+    [Collection("WinForms dialogs")]
     public class HardwareDialogTests
     {
         private static IRmAssemblyInfo OpenAssembly(SldWorks app)

@@ -12,6 +12,8 @@ using Xunit;
 namespace SolidQuote.Tests.SwUtils
 {
     // S4: a machined assembly's parts and hardware, and a part the user moves to the hardware in the dialog.
+    // one dialog at a time: the tests answer whatever dialog their thread's message loop shows (Application.OpenForms is shared)
+    [Collection("WinForms dialogs")]
     public class MachinedAssemblyTests
     {
         [Fact]

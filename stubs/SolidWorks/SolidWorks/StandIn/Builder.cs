@@ -1,5 +1,6 @@
 // Stand-in for SolidWorks (the host's modelling): builds a body's faces, edges and vertices from the model
-// file's primitives - boxes and plates, holes and bosses as cylinders, bends as ring sectors - sharing
+// file's primitives - boxes and plates, holes (countersunk: a cone first) and bosses as cylinders, rods, bends as
+// ring sectors, fillets as quarter cylinders - sharing
 // vertices and edges where primitives meet; where two primitives touch face to face that face is inside and goes.
 using System;
 using System.Collections.Generic;

@@ -21,7 +21,7 @@
 //       <plate min="x y z" size="dx dy dz"/>                 body: which body (default Body1)
 //       <hole center="x y z" axis="x y z" radius="r" depth="d"/>      from a face along axis into the material; no depth: through;
 //                                                csink="r" angle="90": countersunk, a cone from radius csink at the face
-//       <rod center="x y z" axis="x y z" radius="r" height="h"/>      a closed cylinder (a body of its own or the first of one)
+//       <rod center="x y z" axis="x y z" radius="r" height="h"/>      a closed cylinder (a pin, a turned part)
 //       <fillet at="x y z" radius="r"/>          rounds the convex edge through the point between two perpendicular planar faces
 //       <boss center="x y z" axis="x y z" radius="r" height="h"/>     standing on a face along axis
 //       <bend center="x y z" axis="x y z" start="x y z" radius="inner r" thickness="t" angle="90" width="w"/>
