@@ -1,35 +1,15 @@
 namespace SwUtils.UI.PMP
 {
-    using SolidWorks.Interop.swpublished;
     using System.Runtime.InteropServices;
 
     /// <summary>
     /// Receives the calls SolidWorks makes to the spot welding PropertyManager page.
     /// </summary>
     [ComVisible(true)]
-    public class SpotWeldingMacroFeaturePMPHandler : IPropertyManagerPage2Handler9
+    public class SpotWeldingMacroFeaturePMPHandler : MacroFeaturePMPHandler
     {
-        private SpotWeldingMacroFeaturePMP mPage;
-        private int mCloseReason;
-
-        public SpotWeldingMacroFeaturePMPHandler(SpotWeldingMacroFeaturePMP page)
+        public SpotWeldingMacroFeaturePMPHandler(SpotWeldingMacroFeaturePMP page) : base(page.AfterClose)
         {
-            mPage = page;
-        }
-
-        public void AfterActivation()
-        {
-        }
-
-        // SolidWorks allows no work while the page is closing: keep the reason for AfterClose
-        public void OnClose(int Reason)
-        {
-            mCloseReason = Reason;
-        }
-
-        public void AfterClose()
-        {
-            mPage.AfterClose(mCloseReason);
         }
     }
 }
