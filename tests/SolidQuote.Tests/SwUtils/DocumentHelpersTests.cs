@@ -16,8 +16,7 @@ namespace SolidQuote.Tests.SwUtils
         {
             var file = Path.Combine(Path.GetTempPath(), "s10_" + name);
             File.WriteAllText(file, model);
-            int errors = 0, warnings = 0;
-            return app.OpenDoc6(file, model.StartsWith("<assembly") ? 2 : 1, 0, "", ref errors, ref warnings);
+            return Models.OpenFile(app, file);
         }
 
         [Fact]

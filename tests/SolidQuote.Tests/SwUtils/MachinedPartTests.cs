@@ -21,8 +21,7 @@ namespace SolidQuote.Tests.SwUtils
         {
             var file = Path.Combine(Path.GetTempPath(), name + Guid.NewGuid().ToString("N") + ".xml");
             File.WriteAllText(file, "<part version='31'>" + xml + "</part>");
-            int errors = 0, warnings = 0;
-            try { return app.OpenDoc6(file, 1, 0, "", ref errors, ref warnings); }
+            try { return Models.OpenFile(app, file); }
             finally { File.Delete(file); }
         }
 

@@ -18,10 +18,12 @@ namespace SolidQuote.Tests.SwUtils
             throw new FileNotFoundException(name);
         }
 
-        public static ModelDoc2 Open(SldWorks app, string name)
+        public static ModelDoc2 Open(SldWorks app, string name) => OpenFile(app, PathOf(name));
+
+        // any model file, opened as a part or an assembly as its root says
+        public static ModelDoc2 OpenFile(SldWorks app, string file)
         {
             int errors = 0, warnings = 0;
-            string file = PathOf(name);
             int type = File.ReadAllText(file).Contains("<assembly") ? (int)swDocumentTypes_e.swDocASSEMBLY : (int)swDocumentTypes_e.swDocPART;
             return app.OpenDoc6(file, type, 0, "", ref errors, ref warnings);
         }

@@ -30,12 +30,6 @@ namespace SolidQuote.Tests.SwUtils
             return dir;
         }
 
-        private static ModelDoc2 Open(SldWorks app, string file)
-        {
-            int errors = 0, warnings = 0;
-            return app.OpenDoc6(file, Path.GetFileName(file).Contains("assembly") ? 2 : 1, 0, "", ref errors, ref warnings);
-        }
-
         [Theory]
         [InlineData("31.1.0")]   // Pack and Go
         [InlineData("24.1.0")]   // each document saved and zipped by ZipArchive
@@ -43,7 +37,7 @@ namespace SolidQuote.Tests.SwUtils
         {
             var app = Host.Start(revision);
             Copies(out var storage);
-            var helper = new TempFileHelper(app, Open(app, Path.Combine(dir, "s9_assembly.xml")), ".zip", ".png", storage);
+            var helper = new TempFileHelper(app, Models.OpenFile(app, Path.Combine(dir, "s9_assembly.xml")), ".zip", ".png", storage);
             using (var preview = Image.FromFile(helper.QuoteImagePath))
                 Assert.Equal(new Size(600, 400), preview.Size);
 
@@ -62,7 +56,7 @@ namespace SolidQuote.Tests.SwUtils
         {
             var app = Host.Start();
             Copies(out var storage);
-            var helper = new TempFileHelper(app, Open(app, Path.Combine(dir, "s9_assembly.xml")), ".zip", ".png", storage);
+            var helper = new TempFileHelper(app, Models.OpenFile(app, Path.Combine(dir, "s9_assembly.xml")), ".zip", ".png", storage);
 
             var files = helper.CopyFilesToTemp().ToList();
             Assert.Equal(new[] { "s9_assembly.xml", "block_with_hole.xml" }, files.Select(f => Path.GetFileName(f.OriginalFileName)));
@@ -77,7 +71,7 @@ namespace SolidQuote.Tests.SwUtils
         {
             var app = Host.Start();
             Copies(out var storage);
-            var doc = Open(app, Path.Combine(dir, "block_with_hole.xml"));
+            var doc = Models.OpenFile(app, Path.Combine(dir, "block_with_hole.xml"));
             File.Delete(doc.GetPathName());
 
             Assert.Equal("Unable to find document", Assert.Throws<Exception>(() => new TempFileHelper(app, doc, ".step", ".png", storage)).Message);
@@ -90,7 +84,7 @@ namespace SolidQuote.Tests.SwUtils
         {
             var app = Host.Start();
             Copies(out var storage);
-            var helper = new TempFileHelper(app, Open(app, Path.Combine(dir, "block_with_hole.xml")), ".step", ".png", storage);
+            var helper = new TempFileHelper(app, Models.OpenFile(app, Path.Combine(dir, "block_with_hole.xml")), ".step", ".png", storage);
             var step = Assert.Single(helper.PackStepToTemp()).TempFileName;
 
             var server = Host.Start();
@@ -98,7 +92,7 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Equal(swDocumentTypes_e.swDocPART, doc.SaveNativeToDir(step));
             var native = Path.ChangeExtension(step, ".SLDPRT");
             Assert.Equal(native, doc.GetPathName());
-            Assert.Equal(app.IActiveDoc2.GetPartSize(), Open(Host.Start(), native).GetPartSize());
+            Assert.Equal(app.IActiveDoc2.GetPartSize(), Models.OpenFile(Host.Start(), native).GetPartSize());
         }
 
         // SolidWorks is asked for the configuration schema only in the header, not in the data further down
@@ -107,7 +101,7 @@ namespace SolidQuote.Tests.SwUtils
         {
             var app = Host.Start();
             Copies(out var storage);
-            var step = Assert.Single(new TempFileHelper(app, Open(app, Path.Combine(dir, "block_with_hole.xml")), ".step", ".png", storage).PackStepToTemp()).TempFileName;
+            var step = Assert.Single(new TempFileHelper(app, Models.OpenFile(app, Path.Combine(dir, "block_with_hole.xml")), ".step", ".png", storage).PackStepToTemp()).TempFileName;
             var lines = File.ReadAllLines(step).ToList();
             int header = lines.FindIndex(l => l.StartsWith("FILE_SCHEMA "));
             var late = "FILE_SCHEMA (('AP242_MANAGED_MODEL_BASED_3D_ENGINEERING_MIM_LF'));";
@@ -125,7 +119,7 @@ namespace SolidQuote.Tests.SwUtils
         public void PreviewOfHiddenPartClosesItAgain()
         {
             var app = Host.Start();
-            var assembly = Open(app, Path.Combine(Copies(out _), "s9_assembly.xml"));
+            var assembly = Models.OpenFile(app, Path.Combine(Copies(out _), "s9_assembly.xml"));
             var part = ((IComponent2)((object[])((IAssemblyDoc)assembly).GetComponents(true))[0]).IGetModelDoc();
             Assert.False(part.Visible);
 

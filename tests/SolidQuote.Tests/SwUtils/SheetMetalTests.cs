@@ -26,8 +26,7 @@ namespace SolidQuote.Tests.SwUtils
             edit?.Invoke(xml);
             var file = Path.Combine(Path.GetTempPath(), "s6_" + Guid.NewGuid().ToString("N") + ".xml");
             xml.Save(file);
-            int errors = 0, warnings = 0;
-            try { return app.OpenDoc6(file, xml.Root.Name == "assembly" ? 2 : 1, 0, "", ref errors, ref warnings); }
+            try { return Models.OpenFile(app, file); }
             finally { File.Delete(file); }
         }
 

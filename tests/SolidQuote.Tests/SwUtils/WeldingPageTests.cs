@@ -28,8 +28,7 @@ namespace SolidQuote.Tests.SwUtils
             var file = Path.Combine(Path.GetTempPath(), "welding_block.xml");
             File.WriteAllText(file, Model);
             var app = Host.Start();
-            int errors = 0, warnings = 0;
-            app.OpenDoc6(file, 1, 0, "", ref errors, ref warnings);
+            Models.OpenFile(app, file);
             return app;
         }
 

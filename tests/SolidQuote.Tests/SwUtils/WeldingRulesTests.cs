@@ -79,7 +79,7 @@ namespace SolidQuote.Tests.SwUtils
             xml.Root.Elements("feature").Single(f => (string)f.Attribute("name") == "Web").Remove();
             xml.Save(file);
             app = Host.Start();
-            doc = app.OpenDoc6(file, 1, 0, "", ref errors, ref warnings);
+            doc = Models.OpenFile(app, file);
 
             Assert.Equal(length, doc.GetWeldingEdgesLength(app), 9);
             Host.EditFeature(app, Weldings(doc).Single());
