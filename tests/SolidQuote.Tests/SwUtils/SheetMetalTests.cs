@@ -110,6 +110,23 @@ namespace SolidQuote.Tests.SwUtils
             Assert.True(block.Excluded);
         }
 
+        // each bend-line cylinder marks the bend it was made from
+        [Fact]
+        public void ShallowBendFirstLeavesTheHoleToTheSteepBend()
+        {
+            var part = Analyse("s6_kick.xml");
+            Assert.Equal(1, part.HolesNearBendsIssues);
+            Assert.Equal(new[] { "FlangeBend" }, part.SwBends.Where(b => b.IntersectsHole).Select(b => b.Name));
+        }
+
+        [Fact]
+        public void BendLineSplitInTwoCountsTheHoleNextToEachPart()
+        {
+            var part = Analyse("s6_split.xml");
+            Assert.Equal(2, part.HolesNearBendsIssues);
+            Assert.Equal(2, Assert.Single(part.SwBends).HoleIntersectIndices.Count);
+        }
+
         private static readonly Dictionary<string, Action<XDocument>> Changes = new Dictionary<string, Action<XDocument>>
         {
             ["smaller holes"] = x => x.Descendants("feature").Where(f => (string)f.Attribute("type") == "HoleWzd").ToList()

@@ -34,6 +34,7 @@ namespace SwUtils
         private List<IBody2> mIntersectBendBodies = new List<IBody2>();
         private List<IBody2> mIntersectHoleBodies = new List<IBody2>();
         private List<IBody2> mIntersectCutBodies = new List<IBody2>();
+        private List<SwBend> mCylinderBends = new List<SwBend>();
 
         public HolesNearBendHelper(SldWorks swApp, IModelDoc2 currentDoc, double thickness, IEnumerable<IBody2> cutBodies, IMathTransform cutBodiesTransform, ref List<SwBend> bends)
         {
@@ -108,11 +109,8 @@ namespace SwUtils
                 {
                     if (!this.checkBodiesIntersection(bendModel, currentHoleCopy))
                     {
-                        if (x >= bends.Count())
-                            continue;
-
-                        bends[x].IntersectsHole = true;
-                        bends[x].HoleIntersectIndices.Add(m);
+                        mCylinderBends[x].IntersectsHole = true;
+                        mCylinderBends[x].HoleIntersectIndices.Add(m);
                         foreach (var cedge in holeBody.GetEdges() as object[])
                         {
                             if ((cedge as IEdge).GetCurveParams3().CurveType == (int)swCurveTypes_e.CIRCLE_TYPE)
@@ -171,7 +169,10 @@ namespace SwUtils
 
                             var model = this.createCylinder(startPtModel, endPtModel, bendRadius);
                             if (model != null)
+                            {
                                 retVal.Add(model);
+                                mCylinderBends.Add(bend);
+                            }
                         }
                     }
                 }
