@@ -71,6 +71,7 @@ namespace SolidQuote.Tests.SwUtils
         [InlineData("s7_block.xml", 2, 1, 1)]
         [InlineData("s7_block.xml", 3, 1, 4)]
         [InlineData("s7_two_sides", 2, 2, 2)]
+        [InlineData("s7_twoside.xml", 2, 2, 2)]   // blind holes from the top and from the bottom
         public void DotNumberFollowsMaterialGroupAndSetups(string model, int group, int setups, int dots)
         {
             var info = Analyse(model, group, model.EndsWith(".xml") ? null : "<feature name='Boss-Extrude1' type='Extrusion'><box min='0 0 0' size='0.1 0.05 0.04'/></feature>"

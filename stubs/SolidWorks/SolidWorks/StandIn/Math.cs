@@ -91,8 +91,8 @@ namespace SolidWorks.StandIn
         public bool IsCone() => Rev != null && Rev.IsCone;
         public object CylinderParams => IsCylinder() ? Rev.O.Array().Concat(Rev.A.Array()).Concat(new[] { Rev.R }).ToArray() : null;
         public object ConeParams => IsCone() ? Rev.O.Array().Concat(Rev.A.Array()).Concat(new[] { Rev.R, Rev.Half }).ToArray() : null;
-        // the axis, then the range of the profile line used (from the surface origin along the axis)
-        public object GetRevsurfParams() => Rev == null ? null : Rev.O.Array().Concat(Rev.A.Array()).Concat(new[] { v0, v1 }).ToArray();
+        // the axis from where the face starts along it, then the range of the profile line used (its length from there)
+        public object GetRevsurfParams() => Rev == null ? null : (Rev.O + Rev.A * v0).Array().Concat(Rev.A.Array()).Concat(new[] { 0, (v1 - v0) / Math.Cos(Rev.Half) }).ToArray();
         public object Evaluate(double UParam, double VParam, int NumUDeriv, int NumVDeriv)
         {
             var p = G.At(UParam, VParam); var n = G.Normal(UParam, VParam);

@@ -134,7 +134,7 @@ namespace SolidWorks.StandIn
 
     internal sealed class FaceImpl : Ent, Face2
     {
-        internal SurfaceGeom Surface; internal bool Sense = true; internal BodyImpl Body; internal FeatureImpl Feature;
+        internal SurfaceGeom Surface; internal bool Sense = true; internal BodyImpl Body; internal FeatureImpl Feature;   // Sense: the face's normal is its surface's
         internal readonly List<LoopImpl> Loops = new List<LoopImpl>();
         internal double U0, U1, V0, V1;           // parameter bounds of a cylinder or cone face
         internal double[] Material;
@@ -168,7 +168,8 @@ namespace SolidWorks.StandIn
             return BodyImpl.SheetOf(this, l => !drop.Contains(l));
         }
         public Surface IGetSurface() => new SurfaceImpl(Surface, V0, V1);
-        public bool FaceInSurfaceSense() => Sense;
+        // true when the face's normal and its surface's point opposite ways
+        public bool FaceInSurfaceSense() => !Sense;
         public object GetUVBounds()
         {
             if (Plane == null) return new[] { U0, U1, V0, V1 };
