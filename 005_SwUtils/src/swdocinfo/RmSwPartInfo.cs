@@ -679,7 +679,7 @@ namespace SwUtils
                 {
                     if (hole.CompareTypes(holeType))
                     {
-                        holeType.Count++;
+                        holeType.Count += hole.Count;
                         found = true;
                         break;
                     }

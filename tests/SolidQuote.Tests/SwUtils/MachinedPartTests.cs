@@ -52,6 +52,13 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Contains(info.ParseErrors, e => e.ErrorType == ValidationErrorType.OneStepToolingFileImport);
         }
 
+        // hole wizard features of one type make one hole set that counts all their holes
+        [Fact]
+        public void HoleSetsOfOneTypeAddTheirCounts()
+        {
+            Assert.Equal(3, Analyse("s7_plate.xml").Holes.Single(h => h.FeatureName.StartsWith("CBORE")).Count);
+        }
+
         // faces under (0.032")^2 are small, under 1 in^2 medium; a part mostly of cylinder faces is turned on a lathe
         [Theory]
         [InlineData("<feature name='Boss-Extrude1' type='Extrusion'><rod center='0 0 0' axis='0 0 1' radius='0.01' height='0.1'/></feature>", true, 0, 2, 1)]
