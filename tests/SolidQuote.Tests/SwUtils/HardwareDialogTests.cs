@@ -41,6 +41,7 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Equal(2, info.Hardware.Single(h => h.Key.Name == "pin").Value);
 
             string shownErrors = null;
+            bool buttonsInside = true;
             EventHandler user = (s, e) =>
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
@@ -51,7 +52,10 @@ namespace SolidQuote.Tests.SwUtils
                         var grid = dialog.Controls.OfType<DataGridView>().Single();
                         var pin = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "pin");
                         pin.Cells[3].Value = HardwareDialog.ItemActions.TOPART.ToString();
-                        dialog.DialogResult = DialogResult.OK;
+                        var buttons = dialog.Controls.OfType<Panel>().Single().Controls.OfType<Button>().ToList();
+                        Assert.Equal(new[] { "OK", "Cancel" }, buttons.Select(b => b.Text));
+                        foreach (var b in buttons) buttonsInside &= dialog.ClientRectangle.Contains(dialog.RectangleToClient(b.RectangleToScreen(b.ClientRectangle)));
+                        buttons[0].PerformClick();
                     }
                     else
                     {
@@ -67,6 +71,7 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Equal(2, info.Parts.Single(p => p.Key.Name == "pin").Value);
             Assert.Empty(info.Hardware);
             Assert.Contains("pin", shownErrors);
+            Assert.True(buttonsInside);
         }
     }
 }

@@ -77,7 +77,7 @@ namespace Interop.UI
 
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Anchor = AnchorStyles.Right | AnchorStyles.Top, Left = 230, Top = 8 };
             var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Right | AnchorStyles.Top, Left = 315, Top = 8 };
-            var buttons = new Panel { Dock = DockStyle.Bottom, Height = 40 };
+            var buttons = new Panel { Dock = DockStyle.Bottom, Height = 40, Width = 400 };
             buttons.Controls.AddRange(new Control[] { ok, cancel });
             var caption = new Label { Dock = DockStyle.Top, Height = 30, Text = "Choose which hardware items are parts to quote and which parts are hardware:" };
 
