@@ -95,6 +95,14 @@ namespace SolidQuote.Tests.SwUtils
         }
 
         [Fact]
+        public void AssemblyWithNoComponentsHasNoParts()
+        {
+            var asm = AnalyseAssembly(Host.Start(), x => x.Descendants("component").Remove());
+            Assert.Empty(asm.SwParts);
+            Assert.Empty(asm.TypedHardware);
+        }
+
+        [Fact]
         public void ComponentInAnotherConfigurationIsAnotherPart()
         {
             var asm = AnalyseAssembly(Host.Start(), x => x.Descendants("component").ElementAt(1).SetAttributeValue("config", "Flat"));

@@ -286,7 +286,7 @@ namespace SolidWorks.StandIn
         {
             var placed = AllComponents().Where(c => !c.IsHidden(true) && c.Doc is PartDocImpl)
                 .SelectMany(c => ((PartDocImpl)c.Doc).Bodies.Select(b => (c.World, b))).ToList();
-            if (placed.Count == 0) return null;
+            if (placed.Count == 0) return new double[6];   // nothing to bound: a zero box
             return BodyImpl.Box(d => placed.Select(p => p.World.Point(p.b.Extreme(p.World.Inverse().Vector(d)))).OrderByDescending(q => q.Dot(d)).First());
         }
         internal override XElement ToXml(string dir, bool referenced)
