@@ -77,8 +77,7 @@ namespace Interop.UI
 
             var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Anchor = AnchorStyles.Right | AnchorStyles.Top, Left = 230, Top = 8 };
             var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Right | AnchorStyles.Top, Left = 315, Top = 8 };
-            var buttons = new Panel { Dock = DockStyle.Bottom, Height = 40, Width = 400 };
-            buttons.Controls.AddRange(new Control[] { ok, cancel });
+            var buttons = new Panel { Dock = DockStyle.Bottom, Height = 40 };
             var caption = new Label { Dock = DockStyle.Top, Height = 30, Text = "Choose which hardware items are parts to quote and which parts are hardware:" };
 
             Text = "Hardware";
@@ -86,6 +85,7 @@ namespace Interop.UI
             Controls.Add(mGrid);
             Controls.Add(caption);
             Controls.Add(buttons);
+            buttons.Controls.AddRange(new Control[] { ok, cancel });   // once docked: anchored to the dialog's width
             AcceptButton = ok;
             CancelButton = cancel;
             StartPosition = FormStartPosition.CenterParent;
