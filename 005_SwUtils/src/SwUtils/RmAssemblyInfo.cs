@@ -62,7 +62,7 @@ namespace SwUtils
 
         public RmAssemblyInfo(IAssemblyDoc doc,SldWorks swApp, MaterialWCF selectedMaterial) : base(swApp, doc, selectedMaterial)
         {
-
+            if (mParts == null) mParts = new Dictionary<RmPartInfo, int>();
         }
 
         internal bool UpdateParts(MaterialWCF selectedMaterial, Dictionary<string, string> gridValues)

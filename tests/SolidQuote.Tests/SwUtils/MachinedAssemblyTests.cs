@@ -1,10 +1,13 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Interop.Interfaces;
 using Interop.UI;
 using Shared.WcfTypes.Materials;
+using SolidWorks.Interop.sldworks;
 using SolidWorks.StandIn;
 using SwUtils;
 using Xunit;
@@ -16,15 +19,18 @@ namespace SolidQuote.Tests.SwUtils
     [Collection("WinForms dialogs")]
     public class MachinedAssemblyTests
     {
+        // RmAssemblyInfo is internal to SwUtils and nothing public creates it
+        private static IRmAssemblyInfo Analyse(ModelDoc2 doc, SldWorks app, MaterialWCF material) =>
+            (IRmAssemblyInfo)Activator.CreateInstance(typeof(RmPartInfo).Assembly.GetType("SwUtils.RmAssemblyInfo"),
+                BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, new object[] { doc, app, material }, null);
+
         [Fact]
         public void PartChosenAsHardwareLeavesTheQuote()
         {
             var app = Host.Start();
             var doc = Models.Open(app, "s7_assembly.xml");
             var material = new MaterialWCF { MaterialGroupId = 2 };
-            // RmAssemblyInfo is internal to SwUtils and nothing public creates it
-            var info = (IRmAssemblyInfo)Activator.CreateInstance(typeof(RmPartInfo).Assembly.GetType("SwUtils.RmAssemblyInfo"),
-                BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, new object[] { doc, app, material }, null);
+            var info = Analyse(doc, app, material);
 
             Assert.Same(doc, app.IActiveDoc2);
             Assert.Equal(2, info.Parts.Single(p => p.Key.Name == "s7_block").Value);   // analysed once, counted twice
@@ -45,6 +51,24 @@ namespace SolidQuote.Tests.SwUtils
 
             Assert.Empty(info.Parts);
             Assert.Equal(new[] { "s7_pin 3", "s7_bracket 1", "s7_block 2" }, info.Hardware.Select(h => h.Key.Name + " " + h.Value));
+        }
+
+        [Fact]
+        public void AssemblyWithNoComponentsHasNoPartsAndNoHardware()
+        {
+            var app = Host.Start();
+            var xml = XDocument.Load(Models.PathOf("s7_assembly.xml"));
+            xml.Descendants("component").Remove();
+            var file = Path.Combine(Path.GetTempPath(), "s7_empty" + Guid.NewGuid().ToString("N") + ".xml");
+            xml.Save(file);
+            try
+            {
+                var info = Analyse(Models.OpenFile(app, file), app, new MaterialWCF { MaterialGroupId = 2 });
+                Assert.Empty(info.Parts);
+                Assert.Empty((System.Collections.IEnumerable)info.GetType().GetProperty("RmParts").GetValue(info));
+                Assert.Empty(info.Hardware);
+            }
+            finally { File.Delete(file); }
         }
 
         // bought hardware of a machined assembly stays within 4" x 1"
