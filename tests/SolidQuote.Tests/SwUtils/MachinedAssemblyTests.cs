@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -57,18 +56,11 @@ namespace SolidQuote.Tests.SwUtils
         public void AssemblyWithNoComponentsHasNoPartsAndNoHardware()
         {
             var app = Host.Start();
-            var xml = XDocument.Load(Models.PathOf("s7_assembly.xml"));
-            xml.Descendants("component").Remove();
-            var file = Path.Combine(Path.GetTempPath(), "s7_empty" + Guid.NewGuid().ToString("N") + ".xml");
-            xml.Save(file);
-            try
-            {
-                var info = Analyse(Models.OpenFile(app, file), app, new MaterialWCF { MaterialGroupId = 2 });
-                Assert.Empty(info.Parts);
-                Assert.Empty((System.Collections.IEnumerable)info.GetType().GetProperty("RmParts").GetValue(info));
-                Assert.Empty(info.Hardware);
-            }
-            finally { File.Delete(file); }
+            var doc = SheetMetalTests.Open(app, "s7_assembly.xml", x => x.Descendants("component").Remove());
+            var info = Analyse(doc, app, new MaterialWCF { MaterialGroupId = 2 });
+            Assert.Empty(info.Parts);
+            Assert.Empty((System.Collections.IEnumerable)info.GetType().GetProperty("RmParts").GetValue(info));
+            Assert.Empty(info.Hardware);
         }
 
         // bought hardware of a machined assembly stays within 4" x 1"

@@ -19,7 +19,7 @@ namespace SolidQuote.Tests.SwUtils
         private static readonly MaterialWCF Steel = new MaterialWCF { MaterialGroupId = 1 };
 
         // a model file of examples/models, changed by edit, opened on the host as the active document
-        private static ModelDoc2 Open(SldWorks app, string model, Action<XDocument> edit = null)
+        internal static ModelDoc2 Open(SldWorks app, string model, Action<XDocument> edit = null)
         {
             var xml = XDocument.Load(Models.PathOf(model));
             foreach (var c in xml.Descendants("component")) c.SetAttributeValue("file", Models.PathOf((string)c.Attribute("file")));
