@@ -131,6 +131,14 @@ namespace SwUtils
 		[DllImport("opengl32", CallingConvention = CallingConvention.StdCall)]
 		public extern unsafe static void glGetMaterialfv (uint face, uint pname, [Out] float* paramsx);
 
+		public static void glGetMaterialfv (uint face, uint pname, [Out] float[] paramsx)
+		{
+			unsafe {
+				fixed (float* pd = paramsx)
+					glGetMaterialfv (face, pname, pd);
+			}
+		}
+
 		[DllImport("opengl32", CallingConvention = CallingConvention.StdCall)]
 		public static extern void glLineWidth(Single width);
 

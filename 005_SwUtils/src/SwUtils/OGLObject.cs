@@ -19,12 +19,12 @@ namespace SwUtils
     public AutoColor()
     {
 
-      OGL.glMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT_AND_BACK, (uint)OGL.LightParameter.GL_AMBIENT, m_Ambient);
-      OGL.glMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT_AND_BACK, (uint)OGL.LightParameter.GL_DIFFUSE, m_Diffuse);
-      OGL.glMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT_AND_BACK, (uint)OGL.LightParameter.GL_SPECULAR, m_Specular);
-      OGL.glMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT_AND_BACK, (uint)OGL.MaterialParameter.GL_EMISSION, m_Emmission);
-      OGL.glMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT_AND_BACK, (uint)OGL.MaterialParameter.GL_SHININESS, m_Shininess);
-      OGL.glMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT_AND_BACK, (uint)OGL.MaterialParameter.GL_AMBIENT_AND_DIFFUSE, m_Colors);
+      OGL.glGetMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT, (uint)OGL.LightParameter.GL_AMBIENT, m_Ambient);
+      OGL.glGetMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT, (uint)OGL.LightParameter.GL_DIFFUSE, m_Diffuse);
+      OGL.glGetMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT, (uint)OGL.LightParameter.GL_SPECULAR, m_Specular);
+      OGL.glGetMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT, (uint)OGL.MaterialParameter.GL_EMISSION, m_Emmission);
+      OGL.glGetMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT, (uint)OGL.MaterialParameter.GL_SHININESS, m_Shininess);
+      OGL.glGetMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT, (uint)OGL.LightParameter.GL_DIFFUSE, m_Colors);
 
 
 
@@ -82,12 +82,12 @@ namespace SwUtils
 
     public void End()
     {
+      OGL.glMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT_AND_BACK, (uint)OGL.MaterialParameter.GL_AMBIENT_AND_DIFFUSE, m_Colors);
       OGL.glMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT_AND_BACK, (uint)OGL.LightParameter.GL_AMBIENT, m_Ambient);
       OGL.glMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT_AND_BACK, (uint)OGL.LightParameter.GL_DIFFUSE, m_Diffuse);
       OGL.glMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT_AND_BACK, (uint)OGL.LightParameter.GL_SPECULAR, m_Specular);
       OGL.glMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT_AND_BACK, (uint)OGL.MaterialParameter.GL_EMISSION, m_Emmission);
       OGL.glMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT_AND_BACK, (uint)OGL.MaterialParameter.GL_SHININESS, m_Shininess);
-      OGL.glMaterialfv((uint)OGL.DrawBufferMode.GL_FRONT_AND_BACK, (uint)OGL.MaterialParameter.GL_AMBIENT_AND_DIFFUSE, m_Colors);
     }
 
   }
