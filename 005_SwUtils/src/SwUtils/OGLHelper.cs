@@ -115,7 +115,7 @@ namespace SwUtils
 		public static extern void glGetFloatv (uint pname, out Single paramsx);
 
 		[DllImport("opengl32", CallingConvention = CallingConvention.StdCall)]
-		public static extern void glGetBooleanv (uint pname, out bool paramsx);
+		public static extern void glGetBooleanv (uint pname, [MarshalAs(UnmanagedType.I1)] out bool paramsx);
 
 		[DllImport("opengl32", CallingConvention = CallingConvention.StdCall)]
 		public extern unsafe static void glGetDoublev(uint pname, [Out] double* paramsx);
