@@ -200,7 +200,7 @@ namespace SwUtils
 			glFrontFace ((int)WindingDirection.GL_CW);
 
 			glEnable(0xB44); // GL_CULL_FACE
-			glEnable((int)Consts.GL_DEPTH_TEST);
+			var depth = new AutoDepthTest(true);
 
 			glBegin((uint)BeginMode.GL_TRIANGLE_FAN);
 			glVertex3d(0, 0, 0.1);
@@ -220,12 +220,15 @@ namespace SwUtils
 				glVertex3d(x, y, 0);
 			}
 			glEnd();
+			depth.End();
+			glDisable(0xB44); // GL_CULL_FACE
+			red.End();
 		}
 
 		public static void DrawPoints (Point3D[] points) {
 			var red = new AutoColor (1, 0, 0);
 			glEnable(0xB44); // GL_CULL_FACE
-			glEnable((int)Consts.GL_DEPTH_TEST);
+			var depth = new AutoDepthTest(true);
 			glFrontFace ((int)WindingDirection.GL_CW);
 			glBegin((uint)BeginMode.GL_TRIANGLE_FAN);
 			foreach (var pt in points) {
@@ -238,6 +241,9 @@ namespace SwUtils
 				glVertex3d (pt.X, pt.Y, pt.Z);
 			}
 			glEnd();
+			depth.End();
+			glDisable(0xB44); // GL_CULL_FACE
+			red.End();
 		}
 		public static void DrawCube()
 		{
