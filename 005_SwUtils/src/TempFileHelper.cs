@@ -328,7 +328,7 @@ namespace SwUtils
 
         public void CleanTempFiles()
         {
-            foreach (TempFile f in SavedFiles)
+            foreach (TempFile f in SavedFiles ?? Enumerable.Empty<TempFile>())
             {
                 f.Delete();
             }
