@@ -256,8 +256,8 @@ namespace SwUtils
 
         protected void savePreviewImage(SldWorks sldWorks, IModelDoc2 doc, string imagePath)
         {
-            Utils.GetPreviewImage(doc, sldWorks, null)
-                      .Save(imagePath, System.Drawing.Imaging.ImageFormat.Png);
+            using (var image = Utils.GetPreviewImage(doc, sldWorks, null))
+                image.Save(imagePath, System.Drawing.Imaging.ImageFormat.Png);
         }
 
 
