@@ -296,6 +296,7 @@ namespace SwUtils
             {
                 Log.Trace("Failed to pack " + doc.GetTitle());
                 Log.Trace(ex);
+                throw;
             }
         }
 
