@@ -3,6 +3,7 @@ using System.Linq;
 using SolidWorks.Interop.sldworks;
 using SolidWorks.StandIn;
 using SwUtils;
+using SwUtils.MacroFeature;
 using SwUtils.UI.PMP;
 using Xunit;
 
@@ -64,6 +65,20 @@ namespace SolidQuote.Tests.SwUtils
 
             Assert.Null(doc.SketchManager.ActiveSketch);
             Assert.Equal(points, doc.GetWeldingPointsCount());
+        }
+
+        [Fact]
+        public void SpotWeldingEditedWithoutFeatureInAnOpenSketchWeldsTheSelectedSketch()
+        {
+            var app = Open();
+            var doc = app.IActiveDoc2;
+            doc.Extension.SelectByID2("Sketch2", "SKETCH", 0, 0, 0, false, 0, null, 0);
+            doc.EditSketch();
+
+            Assert.Equal(true, new SpotWeldingMacroFeature().Edit(app, doc, null));
+            Host.ClosePage(app, true);
+
+            Assert.Equal(3, doc.GetWeldingPointsCount());
         }
 
         [Fact]

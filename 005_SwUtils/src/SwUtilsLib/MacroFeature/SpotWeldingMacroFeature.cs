@@ -72,8 +72,11 @@ namespace SwUtils.MacroFeature
 			}
 			var macroFeature = feature as IFeature;
 			var modelDoc2 = modelDoc as IModelDoc2;
-			macroFeature.IGetFirstSubFeature().Select2(false, -1);
-			modelDoc2.EditSketch();
+			if (macroFeature != null)
+			{
+				macroFeature.IGetFirstSubFeature().Select2(false, -1);
+				modelDoc2.EditSketch();
+			}
 			SwUtils.UI.PMP.PageManager.ShowSpotWelding_page(swApp, feature as IFeature);
 			return true;
 		}
