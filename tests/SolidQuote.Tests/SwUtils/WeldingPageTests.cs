@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using SolidWorks.Interop.sldworks;
+using SolidWorks.Interop.swconst;
 using SolidWorks.StandIn;
 using SwUtils;
 using SwUtils.MacroFeature;
@@ -79,6 +80,24 @@ namespace SolidQuote.Tests.SwUtils
             Host.ClosePage(app, true);
 
             Assert.Equal(3, doc.GetWeldingPointsCount());
+        }
+
+        // the user presses Escape, or closes the document: the page is done, as on Cancel
+        [Theory]
+        [InlineData(swPropertyManagerPageCloseReasons_e.swPropertyManagerPageClose_UserEscape)]
+        [InlineData(swPropertyManagerPageCloseReasons_e.swPropertyManagerPageClose_ParentClosed)]
+        public void SpotWeldingPageClosedByEscapeOrItsDocumentClosesTheSketch(swPropertyManagerPageCloseReasons_e reason)
+        {
+            var app = Open();
+            var doc = app.IActiveDoc2;
+            doc.Extension.SelectByID2("Sketch2", "SKETCH", 0, 0, 0, false, 0, null, 0);
+            var page = new SpotWeldingMacroFeaturePMP(app);
+            page.Show(null);
+
+            page.AfterClose((int)reason);
+
+            Assert.Null(doc.SketchManager.ActiveSketch);
+            Assert.Equal(0, doc.GetWeldingPointsCount());
         }
 
         [Fact]

@@ -51,7 +51,9 @@ namespace SwUtils.UI.PMP
         {
             // Closed by another command (e.g. a sketch tool): show the page again on the next click
             mAutoShowPM = reason != (int)swPropertyManagerPageCloseReasons_e.swPropertyManagerPageClose_Okay &&
-                reason != (int)swPropertyManagerPageCloseReasons_e.swPropertyManagerPageClose_Cancel;
+                reason != (int)swPropertyManagerPageCloseReasons_e.swPropertyManagerPageClose_Cancel &&
+                reason != (int)swPropertyManagerPageCloseReasons_e.swPropertyManagerPageClose_UserEscape &&
+                reason != (int)swPropertyManagerPageCloseReasons_e.swPropertyManagerPageClose_ParentClosed;
             if (mAutoShowPM)
                 return;
 

@@ -15,7 +15,7 @@ namespace SolidWorks.Interop.swconst
     public enum swInConfigurationOpts_e { swThisConfiguration = 1 }
     public enum swMoveRollbackBarTo_e { swMoveRollbackBarToAfterFeature = 4 }
     public enum swPersistReferencedObjectStates_e { swPersistReferencedObject_Ok = 0 }
-    public enum swPropertyManagerPageCloseReasons_e { swPropertyManagerPageClose_Okay = 1, swPropertyManagerPageClose_Cancel = 2 }
+    public enum swPropertyManagerPageCloseReasons_e { swPropertyManagerPageClose_Okay = 1, swPropertyManagerPageClose_Cancel = 2, swPropertyManagerPageClose_ParentClosed = 3, swPropertyManagerPageClose_UserEscape = 5 }
     public enum swPropertyManagerPageControlLeftAlign_e { swControlAlign_LeftEdge = 1 }
     public enum swPropertyManagerPageControlType_e { swControlType_Selectionbox = 9 }
     public enum swPropertyManagerPageMessageExpanded_e { swMessageBoxExpand = 1 }
