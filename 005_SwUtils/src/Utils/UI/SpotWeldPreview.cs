@@ -69,7 +69,8 @@ namespace SwUtils.UI
             {
                 IMathTransform transform = GetTransform(Utils.GetGlobalCoordinates(point, mSwApp), faceNormal);
 
-                return TransformPoints(circlePoints, transform);
+                if (transform != null)
+                    return TransformPoints(circlePoints, transform);
             }
             return null;
         }
