@@ -844,7 +844,7 @@ namespace SwUtils
                     var pt = new Vector3D(surface[0], surface[1], surface[2]);
                     if (comp != null)
                     {
-                        return pt.MultiplyBySw(swApp, comp.Transform2.IInverse());
+                        return pt.MultiplyBySw(swApp, comp.Transform2);
                     }
                     return pt;
                 }
