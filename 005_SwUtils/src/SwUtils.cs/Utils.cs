@@ -304,7 +304,7 @@ namespace SwUtils
                 {
                     foreach (IFeature parent in parents)
                     {
-                        if (parent.IsSuppressedCurrent() || parent.HasSupressedParent(++level))
+                        if (parent.IsSuppressedCurrent() || parent.HasSupressedParent(level + 1))
                         {
                             return true;
                         }
