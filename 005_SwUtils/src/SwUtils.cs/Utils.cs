@@ -573,7 +573,7 @@ namespace SwUtils
                 Log.Trace(ex);
             }
 
-            return null;
+            return new string[0];
         }
 
         public static double GetWeldingEdgesLength(this IModelDoc2 doc, SldWorks swApp)
