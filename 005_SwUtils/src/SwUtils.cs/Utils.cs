@@ -1241,11 +1241,10 @@ namespace SwUtils
             }
         }
 
+        private static bool ThreadIsRunning = false;
+
         public static void RapidProgressBarThreadStart(string stageName, int madeProgress) 
         {
-            bool ThreadIsRunning = false;
-
-
             Thread myNewThread = new Thread(() => {
                 ThreadIsRunning = true;
                 Interop.ProgressWindowHelper.Show(false);
