@@ -304,7 +304,7 @@ namespace SwUtils
                 {
                     foreach (IFeature parent in parents)
                     {
-                        if (parent.IsSuppressedCurrent() || parent.HasSupressedParent(++level))
+                        if (parent.IsSuppressedCurrent() || parent.HasSupressedParent(level + 1))
                         {
                             return true;
                         }
@@ -573,7 +573,7 @@ namespace SwUtils
                 Log.Trace(ex);
             }
 
-            return null;
+            return new string[0];
         }
 
         public static double GetWeldingEdgesLength(this IModelDoc2 doc, SldWorks swApp)
@@ -844,7 +844,7 @@ namespace SwUtils
                     var pt = new Vector3D(surface[0], surface[1], surface[2]);
                     if (comp != null)
                     {
-                        return pt.MultiplyBySw(swApp, comp.Transform2.IInverse());
+                        return pt.MultiplyBySw(swApp, comp.Transform2);
                     }
                     return pt;
                 }
@@ -1241,11 +1241,10 @@ namespace SwUtils
             }
         }
 
+        private static bool ThreadIsRunning = false;
+
         public static void RapidProgressBarThreadStart(string stageName, int madeProgress) 
         {
-            bool ThreadIsRunning = false;
-
-
             Thread myNewThread = new Thread(() => {
                 ThreadIsRunning = true;
                 Interop.ProgressWindowHelper.Show(false);
