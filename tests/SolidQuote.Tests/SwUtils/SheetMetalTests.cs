@@ -135,6 +135,16 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Equal(2, Assert.Single(part.SwBends).HoleIntersectIndices.Count);
         }
 
+        // a bend sharper than 130 degrees is an open-hem issue, reported once, with or without a hem in the part
+        [Theory]
+        [InlineData("s6_bracket.xml", "EdgeBend1")]
+        [InlineData("s6_hem_jog.xml", "JogBend1,JogBend2")]
+        public void SharpBendsAreOneOpenHemError(string model, string bends)
+        {
+            var part = Analyse(model, x => bends.Split(',').ToList().ForEach(b => Feature(x, b).Element("data").SetAttributeValue("BendAngle", "150")));
+            Assert.Equal(1, part.ParseErrors.Count(e => e.ErrorType == ValidationErrorType.OpenHems));
+        }
+
         private static readonly Dictionary<string, Action<XDocument>> Changes = new Dictionary<string, Action<XDocument>>
         {
             ["smaller holes"] = x => x.Descendants("feature").Where(f => (string)f.Attribute("type") == "HoleWzd").ToList()

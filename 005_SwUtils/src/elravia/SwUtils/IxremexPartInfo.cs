@@ -976,21 +976,24 @@ namespace SwUtils
                     {
                         LogWithInfo("Unable to retrieve IHemFeatureData");
                     }
-                    foreach (SwBend bend in this.mBends)
+                }
+                foreach (SwBend bend in this.mBends)
+                {
+                    if (bend.AngleDegrees > 130)
                     {
-                        if (bend.AngleDegrees > 130)
+                        if (!errors.Contains(DocumentValidation.ValidationErrorType.OpenHems))
                         {
                             errors.Add(new DocumentValidation.ValidationError(DocumentValidation.ValidationErrorType.OpenHems, false));
                             HasDfmIssues = true;
-                            foreach (var item in feat.GetFaces() as object[])
-                            {
-                                open_hem_faces.Add((Face2)item);
-                            }
+                        }
+                        foreach (var item in bend.Feat.GetFaces() as object[])
+                        {
+                            open_hem_faces.Add((Face2)item);
                         }
                     }
-
-                    this.color_issue_faces(ref swApp, open_hem_faces.ToArray(), PartIssueHelper.part_issues.open_hems_and_bend);
                 }
+
+                this.color_issue_faces(ref swApp, open_hem_faces.ToArray(), PartIssueHelper.part_issues.open_hems_and_bend);
 
                 var i = 0;
                 TakeOpenHemsPictures(ref swApp, open_hem_faces.ToArray(), ref i);
