@@ -145,6 +145,18 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Equal(1, part.ParseErrors.Count(e => e.ErrorType == ValidationErrorType.OpenHems));
         }
 
+        // a face overlaps a hole body when their boxes overlap on all three axes: a body through the bracket's flange
+        // overlaps its top and bottom faces, one under the flange none
+        [Theory]
+        [InlineData("0.01 0.01 -0.001", 2)]
+        [InlineData("0.01 0.01 -0.02", 0)]
+        public void FaceOverlapsAHoleBodyOnAllThreeAxes(string holeBodyMin, int faces)
+        {
+            var part = Analyse("s6_bracket.xml", x => x.Root.Add(XElement.Parse("<feature name='Cut' type='Extrusion'><box min='" + holeBodyMin + "' size='0.01 0.01 0.004' body='Body2'/></feature>")));
+            var bodies = ((IPartDoc)part.SwModelDoc).GetBodies2(0, false) as object[];
+            Assert.Equal(faces, (((IBody2)bodies[0]).GetFaces() as object[]).Count(f => part.things_have_overlapping_bounds((Face2)f, (IBody2)bodies[1])));
+        }
+
         private static readonly Dictionary<string, Action<XDocument>> Changes = new Dictionary<string, Action<XDocument>>
         {
             ["smaller holes"] = x => x.Descendants("feature").Where(f => (string)f.Attribute("type") == "HoleWzd").ToList()

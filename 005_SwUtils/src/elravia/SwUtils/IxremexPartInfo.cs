@@ -1303,7 +1303,7 @@ namespace SwUtils
 
                 if (lower_bound > 0 && higher_bound > 0) overlapping_dims++;
             }
-            return overlapping_dims > 0;
+            return overlapping_dims == 3;
         }
 
         private void zoom_to_selection(SldWorks swApp, IFeature Feat)
