@@ -135,6 +135,19 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Equal(2, Assert.Single(part.SwBends).HoleIntersectIndices.Count);
         }
 
+        // a lofted bend of a sheet body whose flat pattern names no face: no fixed face, yet the lofted bend is reported
+        [Fact]
+        public void LoftedBendWithoutFixedFaceIsReported()
+        {
+            var part = Analyse("s6_bracket.xml", x =>
+            {
+                Feature(x, "Edge-Flange1").SetAttributeValue("type", "LoftedBend");
+                Feature(x, "Flat-Pattern1").Element("data").SetAttributeValue("FixedFace", "1 1 1");
+                x.Root.AddFirst(new XElement("body", new XAttribute("name", "Body1"), new XAttribute("sheet", "true")));
+            });
+            Assert.Contains(ValidationErrorType.LoftedBend, part.ParseErrors.Select(e => e.ErrorType));
+        }
+
         // a bend sharper than 130 degrees is an open-hem issue, reported once, with or without a hem in the part
         [Theory]
         [InlineData("s6_bracket.xml", "EdgeBend1")]

@@ -283,7 +283,7 @@ namespace SwUtils
         private IBody2 mFlattenedBodyCopy;
         private void CollectFlattened(IFeature flatPattern, SldWorks swApp, IEnumerable<IFeature> features)
         {
-            this.mFlattenedBodyCopy = (this.FixedFace.IGetBody() as IBody2).ICopy();
+            this.mFlattenedBodyCopy = (this.FixedFace?.IGetBody() as IBody2)?.ICopy();
             calculateFlatPerimeter(FixedFace, swApp.IActiveDoc2);
             calculateFlatLength(FixedFace, swApp);
             calculateOpenLoops(FixedFace, swApp.IActiveDoc2);
