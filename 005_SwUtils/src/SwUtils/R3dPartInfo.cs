@@ -151,6 +151,7 @@ namespace SwUtils
             catch (Exception ex)
             {
                 Log.Trace(ex);
+                mValidationErrors.Add(new ValidationError(ValidationErrorType.CANT_GET_PART_INFO, false, field: null));
             }
             finally
             {
