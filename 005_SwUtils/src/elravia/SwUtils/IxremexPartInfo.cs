@@ -1724,6 +1724,7 @@ namespace SwUtils
             {
                 image.MakeTransparent();
                 image.Save(Path.Combine(folderPath, image_name), System.Drawing.Imaging.ImageFormat.Jpeg);
+                image.Dispose();
             }
             else
             {
