@@ -135,6 +135,41 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Equal(2, Assert.Single(part.SwBends).HoleIntersectIndices.Count);
         }
 
+        // a lofted bend of a sheet body whose flat pattern names no face: no fixed face, yet the lofted bend is reported
+        [Fact]
+        public void LoftedBendWithoutFixedFaceIsReported()
+        {
+            var part = Analyse("s6_bracket.xml", x =>
+            {
+                Feature(x, "Edge-Flange1").SetAttributeValue("type", "LoftedBend");
+                Feature(x, "Flat-Pattern1").Element("data").SetAttributeValue("FixedFace", "1 1 1");
+                x.Root.AddFirst(new XElement("body", new XAttribute("name", "Body1"), new XAttribute("sheet", "true")));
+            });
+            Assert.Contains(ValidationErrorType.LoftedBend, part.ParseErrors.Select(e => e.ErrorType));
+        }
+
+        // a bend sharper than 130 degrees is an open-hem issue, reported once, with or without a hem in the part
+        [Theory]
+        [InlineData("s6_bracket.xml", "EdgeBend1")]
+        [InlineData("s6_hem_jog.xml", "JogBend1,JogBend2")]
+        public void SharpBendsAreOneOpenHemError(string model, string bends)
+        {
+            var part = Analyse(model, x => bends.Split(',').ToList().ForEach(b => Feature(x, b).Element("data").SetAttributeValue("BendAngle", "150")));
+            Assert.Equal(1, part.ParseErrors.Count(e => e.ErrorType == ValidationErrorType.OpenHems));
+        }
+
+        // a face overlaps a hole body when their boxes overlap on all three axes: a body through the bracket's flange
+        // overlaps its top and bottom faces, one under the flange none
+        [Theory]
+        [InlineData("0.01 0.01 -0.001", 2)]
+        [InlineData("0.01 0.01 -0.02", 0)]
+        public void FaceOverlapsAHoleBodyOnAllThreeAxes(string holeBodyMin, int faces)
+        {
+            var part = Analyse("s6_bracket.xml", x => x.Root.Add(XElement.Parse("<feature name='Cut' type='Extrusion'><box min='" + holeBodyMin + "' size='0.01 0.01 0.004' body='Body2'/></feature>")));
+            var bodies = ((IPartDoc)part.SwModelDoc).GetBodies2(0, false) as object[];
+            Assert.Equal(faces, (((IBody2)bodies[0]).GetFaces() as object[]).Count(f => part.things_have_overlapping_bounds((Face2)f, (IBody2)bodies[1])));
+        }
+
         private static readonly Dictionary<string, Action<XDocument>> Changes = new Dictionary<string, Action<XDocument>>
         {
             ["smaller holes"] = x => x.Descendants("feature").Where(f => (string)f.Attribute("type") == "HoleWzd").ToList()

@@ -283,7 +283,7 @@ namespace SwUtils
         private IBody2 mFlattenedBodyCopy;
         private void CollectFlattened(IFeature flatPattern, SldWorks swApp, IEnumerable<IFeature> features)
         {
-            this.mFlattenedBodyCopy = (this.FixedFace.IGetBody() as IBody2).ICopy();
+            this.mFlattenedBodyCopy = (this.FixedFace?.IGetBody() as IBody2)?.ICopy();
             calculateFlatPerimeter(FixedFace, swApp.IActiveDoc2);
             calculateFlatLength(FixedFace, swApp);
             calculateOpenLoops(FixedFace, swApp.IActiveDoc2);
@@ -976,21 +976,24 @@ namespace SwUtils
                     {
                         LogWithInfo("Unable to retrieve IHemFeatureData");
                     }
-                    foreach (SwBend bend in this.mBends)
+                }
+                foreach (SwBend bend in this.mBends)
+                {
+                    if (bend.AngleDegrees > 130)
                     {
-                        if (bend.AngleDegrees > 130)
+                        if (!errors.Contains(DocumentValidation.ValidationErrorType.OpenHems))
                         {
                             errors.Add(new DocumentValidation.ValidationError(DocumentValidation.ValidationErrorType.OpenHems, false));
                             HasDfmIssues = true;
-                            foreach (var item in feat.GetFaces() as object[])
-                            {
-                                open_hem_faces.Add((Face2)item);
-                            }
+                        }
+                        foreach (var item in bend.Feat.GetFaces() as object[])
+                        {
+                            open_hem_faces.Add((Face2)item);
                         }
                     }
-
-                    this.color_issue_faces(ref swApp, open_hem_faces.ToArray(), PartIssueHelper.part_issues.open_hems_and_bend);
                 }
+
+                this.color_issue_faces(ref swApp, open_hem_faces.ToArray(), PartIssueHelper.part_issues.open_hems_and_bend);
 
                 var i = 0;
                 TakeOpenHemsPictures(ref swApp, open_hem_faces.ToArray(), ref i);
@@ -1300,7 +1303,7 @@ namespace SwUtils
 
                 if (lower_bound > 0 && higher_bound > 0) overlapping_dims++;
             }
-            return overlapping_dims > 0;
+            return overlapping_dims == 3;
         }
 
         private void zoom_to_selection(SldWorks swApp, IFeature Feat)
@@ -1721,6 +1724,7 @@ namespace SwUtils
             {
                 image.MakeTransparent();
                 image.Save(Path.Combine(folderPath, image_name), System.Drawing.Imaging.ImageFormat.Jpeg);
+                image.Dispose();
             }
             else
             {
