@@ -64,8 +64,7 @@ namespace Utils
                     foreach (var part in parts)
                     {
                         var istream = part.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                        var b = new Byte[istream.Length];
-                        istream.Read(b, 0, (int)istream.Length);
+                        var b = istream.ReadStream();
                         files.Add(Path.GetFileName(part.Uri.ToString()), b);
                     }
                 }
