@@ -32,7 +32,7 @@ namespace Utils
         public void AddStream(Stream stream, string fileName)
         {
             // Create a Part object within the zip package.
-            var part = mInnerPackage.CreatePart(new Uri("/" + fileName, UriKind.Relative), "application/zip", CompressionOption.NotCompressed);
+            var part = mInnerPackage.CreatePart(PackUriHelper.CreatePartUri(new Uri("/" + fileName, UriKind.Relative)), "application/zip", CompressionOption.NotCompressed);
 
             CopyStream(stream, part.GetStream());
         }
@@ -65,7 +65,7 @@ namespace Utils
                     {
                         var istream = part.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.Read);
                         var b = istream.ReadStream();
-                        files.Add(Path.GetFileName(part.Uri.ToString()), b);
+                        files.Add(Uri.UnescapeDataString(Path.GetFileName(part.Uri.ToString())), b);
                     }
                 }
 
@@ -88,7 +88,7 @@ namespace Utils
 
             foreach (var file in files)
             {
-                var part = package.CreatePart(new Uri("/" + file.Key, UriKind.Relative), "application/zip", CompressionOption.NotCompressed);
+                var part = package.CreatePart(PackUriHelper.CreatePartUri(new Uri("/" + file.Key, UriKind.Relative)), "application/zip", CompressionOption.NotCompressed);
                 var ostream = part.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
 
                 ostream.Write(file.Value, 0, file.Value.Length);
