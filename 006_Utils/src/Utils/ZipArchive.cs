@@ -94,7 +94,7 @@ namespace Utils
                 ostream.Write(file.Value, 0, file.Value.Length);
             }
 
-            package.Flush();
+            package.Close();
             stream.Seek(0, SeekOrigin.Begin);
             var arr = new byte[stream.Length];
             stream.Read(arr, 0, (int)stream.Length);
