@@ -150,6 +150,7 @@ namespace Utils
 
             if (phoneNum.Length > 0)
             {
+                phoneFormat = new Regex("#", RegexOptions.RightToLeft).Replace(phoneFormat, "0", phoneNum.Length);
                 phoneNum = Convert.ToInt64(phoneNum).ToString(phoneFormat);
             }
             return phoneNum;
