@@ -21,7 +21,7 @@ namespace WpfControls
 
         static String DafaultFormatCurrency(double value)
         {
-            return "$" + value.ToString("#.00");
+            return "$" + value.ToString("0.00");
         }
 
         public ToolTipControl()
