@@ -31,6 +31,11 @@ namespace SwUtilsExample
             int type = File.ReadAllText(file).Contains("<assembly")
                 ? (int)swDocumentTypes_e.swDocASSEMBLY : (int)swDocumentTypes_e.swDocPART;
             ModelDoc2 doc = swApp.OpenDoc6(file, type, 0, "", ref errors, ref warnings);
+            if (doc == null)
+            {
+                Console.WriteLine("cannot open " + file + " (errors " + errors + ")");
+                return 1;
+            }
             Console.WriteLine("opened " + doc.GetTitle() + " (errors " + errors + ")");
 
             command.GetMethod("Run", BindingFlags.Public | BindingFlags.Static)
