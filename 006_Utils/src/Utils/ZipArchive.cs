@@ -32,7 +32,7 @@ namespace Utils
         public void AddStream(Stream stream, string fileName)
         {
             // Create a Part object within the zip package.
-            var part = mInnerPackage.CreatePart(new Uri("/" + fileName, UriKind.Relative), "application/zip", CompressionOption.NotCompressed);
+            var part = mInnerPackage.CreatePart(PackUriHelper.CreatePartUri(new Uri("/" + fileName, UriKind.Relative)), "application/zip", CompressionOption.NotCompressed);
 
             CopyStream(stream, part.GetStream());
         }
@@ -64,9 +64,8 @@ namespace Utils
                     foreach (var part in parts)
                     {
                         var istream = part.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                        var b = new Byte[istream.Length];
-                        istream.Read(b, 0, (int)istream.Length);
-                        files.Add(Path.GetFileName(part.Uri.ToString()), b);
+                        var b = istream.ReadStream();
+                        files.Add(Uri.UnescapeDataString(Path.GetFileName(part.Uri.ToString())), b);
                     }
                 }
 
@@ -89,13 +88,13 @@ namespace Utils
 
             foreach (var file in files)
             {
-                var part = package.CreatePart(new Uri("/" + file.Key, UriKind.Relative), "application/zip", CompressionOption.NotCompressed);
+                var part = package.CreatePart(PackUriHelper.CreatePartUri(new Uri("/" + file.Key, UriKind.Relative)), "application/zip", CompressionOption.NotCompressed);
                 var ostream = part.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
 
                 ostream.Write(file.Value, 0, file.Value.Length);
             }
 
-            package.Flush();
+            package.Close();
             stream.Seek(0, SeekOrigin.Begin);
             var arr = new byte[stream.Length];
             stream.Read(arr, 0, (int)stream.Length);
