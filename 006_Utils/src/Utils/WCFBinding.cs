@@ -109,7 +109,7 @@ namespace Utils
         {
             var timeout = TimeSpan.MaxValue;
             var binding = new CustomBinding(bind);
-            var securityBinding = binding.Elements.Find<TransportSecurityBindingElement>();
+            var securityBinding = binding.Elements.Find<SecurityBindingElement>();
             securityBinding.LocalClientSettings.MaxClockSkew = timeout;
             securityBinding.LocalClientSettings.DetectReplays = false;
             securityBinding.LocalServiceSettings.MaxClockSkew = timeout;
