@@ -63,15 +63,15 @@ namespace SwUtils.RG
             zList = new List<RGCurve>();
             foreach (RGCurve nextCur in fromList)
             {
-                if (nextCur.axis_x == 1 || nextCur.axis_x == -1)
+                if (MathUtils.ApproximatelyEquals(Math.Abs(nextCur.axis_x), 1))
                 {
                     xList.Add(nextCur);
                 }
-                else if (nextCur.axis_y == 1 || nextCur.axis_y == -1)
+                else if (MathUtils.ApproximatelyEquals(Math.Abs(nextCur.axis_y), 1))
                 {
                     yList.Add(nextCur);
                 }
-                else if (nextCur.axis_z == 1 || nextCur.axis_z == -1)
+                else if (MathUtils.ApproximatelyEquals(Math.Abs(nextCur.axis_z), 1))
                 {
                     zList.Add(nextCur);
                 }

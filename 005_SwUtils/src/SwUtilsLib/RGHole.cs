@@ -62,17 +62,17 @@ namespace SwUtils.RG
 					{
 						double[] axisVerts = outCurve.Axis;
 						string axisDesc = String.Empty;
-						if (axisVerts[0] == 1.0)
+						if (axisVerts[0].ApproximatelyEquals(1.0))
 							axisDesc = "Axis in X";
-						else if (axisVerts[0] == -1.0)
+						else if (axisVerts[0].ApproximatelyEquals(-1.0))
 							axisDesc = "Axis in -X";
-						if (axisVerts[1] == 1.0)
+						if (axisVerts[1].ApproximatelyEquals(1.0))
 							axisDesc = "Axis in Y";
-						else if (axisVerts[1] == -1.0)
+						else if (axisVerts[1].ApproximatelyEquals(-1.0))
 							axisDesc = "Axis in -Y";
-						if (axisVerts[2] == 1.0)
+						if (axisVerts[2].ApproximatelyEquals(1.0))
 							axisDesc = "Axis in Z";
-						else if (axisVerts[2] == -1.0)
+						else if (axisVerts[2].ApproximatelyEquals(-1.0))
 							axisDesc = "Axis in -Z";
 
 						if (outCurve.Diameter.ApproximatelyEquals(thisCurve.Diameter))

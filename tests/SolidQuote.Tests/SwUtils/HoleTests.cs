@@ -47,5 +47,20 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Equal(kind, holes.Single().Dimension);
             Assert.Equal(0.015, holes.Single().Depth, 9);
         }
+
+        // an axis within rounding of one still sorts the cylinders to that axis and names it
+        [Fact]
+        public void AxisWithinRoundingOfOne()
+        {
+            var curves = new[]
+            {
+                new RGCurve(0.01, 0.02, 0.02, 0, 0, 0.9999999999999998, 0.005, 0.005, true),
+                new RGCurve(0.01, 0.02, 0.005, 0, 0, 0.9999999999999998, 0.005, 0.015, true),
+            };
+            List<RGHoleInfo> holes;
+
+            Assert.Equal(1, RGHole.AnalyzeHoles(curves, out holes));
+            Assert.Equal("Axis in Z", holes.Single().Axis);
+        }
     }
 }
