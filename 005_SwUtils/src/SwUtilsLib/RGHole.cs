@@ -141,6 +141,7 @@ namespace SwUtils.RG
 						holes.Add(notThroughHolInfo);
 						++driledHolesFound;
 						theCurversToCount.Remove(thisCurve);
+						theCurves.Remove(thisCurve);
 						gotAHole = true;
 						break;
 					}

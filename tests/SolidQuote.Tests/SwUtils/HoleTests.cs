@@ -62,5 +62,20 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Equal(1, RGHole.AnalyzeHoles(curves, out holes));
             Assert.Equal("Axis in Z", holes.Single().Axis);
         }
+
+        // two blind holes on one axis, from the top and from the bottom, are two holes, not paired again into a third
+        [Fact]
+        public void BlindHolesOnOneAxisAreNotPairedAgain()
+        {
+            var curves = new[]
+            {
+                new RGCurve(0.015, 0.02, 0.012, 0, 0, -1, 0.003, 0.004, false),
+                new RGCurve(0.015, 0.02, 0, 0, 0, 1, 0.003, 0.004, false),
+            };
+            List<RGHoleInfo> holes;
+
+            Assert.Equal(2, RGHole.AnalyzeHoles(curves, out holes));
+            Assert.Equal(new[] { "Drill NotThrough ", "Drill NotThrough " }, holes.Select(h => h.Dimension));
+        }
     }
 }
