@@ -47,9 +47,11 @@ namespace SwUtils.RG
         public bool VerticesAreOpposite(RGCurve curveOne, RGCurve curveTwo)
         {
             bool result = false;
-            double sinkAngleOne = curveOne.CSinkAngleDegrees;
-            double sinkAngleTwo = curveTwo.CSinkAngleDegrees;
-            if (sinkAngleOne == -1 * sinkAngleTwo)
+            double[] verticesOne = curveOne.Verticies;
+            double[] verticesTwo = curveTwo.Verticies;
+            if (MathUtils.ApproximatelyEquals(verticesOne[0], -1 * verticesTwo[0])
+                && MathUtils.ApproximatelyEquals(verticesOne[1], -1 * verticesTwo[1])
+                && MathUtils.ApproximatelyEquals(verticesOne[2], -1 * verticesTwo[2]))
             {
                 result = true;
             }

@@ -77,5 +77,17 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Equal(2, RGHole.AnalyzeHoles(curves, out holes));
             Assert.Equal(new[] { "Drill NotThrough ", "Drill NotThrough " }, holes.Select(h => h.Dimension));
         }
+
+        // the vertices of two curves are opposite when one is the other mirrored through the origin
+        [Theory]
+        [InlineData(-0.01, -0.02, -0.03, true)]
+        [InlineData(0.01, 0.02, -0.03, false)]
+        public void VerticesAreOpposite(double x, double y, double z, bool opposite)
+        {
+            var one = new RGCurve(0.01, 0.02, 0.03, 0, 0, 1, 0.005, 0.01, true);
+            var two = new RGCurve(x, y, z, 0, 0, 1, 0.005, 0.01, true);
+
+            Assert.Equal(opposite, one.VerticesAreOpposite(one, two));
+        }
     }
 }
