@@ -94,7 +94,7 @@ namespace SwUtils
             if (curve.IsCircle())
             {
                 var circleParams = curve.CircleParams as double[];
-                if (circleParams[6] * MetersToInch < 0.0015239999976835198)
+                if (circleParams[6] < 0.0015239999976835198)
                     return true;
                 return false;
             }
