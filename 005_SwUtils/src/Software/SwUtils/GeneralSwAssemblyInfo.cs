@@ -102,18 +102,24 @@ namespace SwUtils
             if (components == null || components.Length == 0)
                 return;
             ProgressWindowHelper.CurrentMultiplier /= components.Length;
-            foreach (IComponent2 comp in components)
+            try
             {
-                if (comp != null && comp.IsHiddenRecursive()==false && comp.IGetModelDoc() is IPartDoc)
+                foreach (IComponent2 comp in components)
                 {
-                    ProcessComponent(comp, selectedMaterial);
-                }
-                else
-                {
-                    ProgressWindowHelper.Report(comp?.Name2 ?? "", 100);
+                    if (comp != null && comp.IsHiddenRecursive()==false && comp.IGetModelDoc() is IPartDoc)
+                    {
+                        ProcessComponent(comp, selectedMaterial);
+                    }
+                    else
+                    {
+                        ProgressWindowHelper.Report(comp?.Name2 ?? "", 100);
+                    }
                 }
             }
-            ProgressWindowHelper.CurrentMultiplier *= components.Length;
+            finally
+            {
+                ProgressWindowHelper.CurrentMultiplier *= components.Length;
+            }
         }
 
         protected abstract void ProcessComponent(IComponent2 comp, MaterialWCF selectedMaterial);
