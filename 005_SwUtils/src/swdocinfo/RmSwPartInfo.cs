@@ -620,6 +620,7 @@ namespace SwUtils
             if (body == null)
             {
                 LogWithInfo("Error in CreateQuoteParameters, GetSolidBodiesFromPart returned null");
+                throw new MachinedPartProcessingException(BuildErrorInfo("Could not CreateQuoteParameters, GetSolidBodiesFromPart returned null"));
             }
             var box = new LargestBoxHelper(body, SwApp);
             mFormedSize = box.SortedBox;
