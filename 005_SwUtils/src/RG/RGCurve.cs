@@ -47,9 +47,11 @@ namespace SwUtils.RG
         public bool VerticesAreOpposite(RGCurve curveOne, RGCurve curveTwo)
         {
             bool result = false;
-            double sinkAngleOne = curveOne.CSinkAngleDegrees;
-            double sinkAngleTwo = curveTwo.CSinkAngleDegrees;
-            if (sinkAngleOne == -1 * sinkAngleTwo)
+            double[] verticesOne = curveOne.Verticies;
+            double[] verticesTwo = curveTwo.Verticies;
+            if (MathUtils.ApproximatelyEquals(verticesOne[0], -1 * verticesTwo[0])
+                && MathUtils.ApproximatelyEquals(verticesOne[1], -1 * verticesTwo[1])
+                && MathUtils.ApproximatelyEquals(verticesOne[2], -1 * verticesTwo[2]))
             {
                 result = true;
             }
@@ -63,15 +65,15 @@ namespace SwUtils.RG
             zList = new List<RGCurve>();
             foreach (RGCurve nextCur in fromList)
             {
-                if (nextCur.axis_x == 1 || nextCur.axis_x == -1)
+                if (MathUtils.ApproximatelyEquals(Math.Abs(nextCur.axis_x), 1))
                 {
                     xList.Add(nextCur);
                 }
-                else if (nextCur.axis_y == 1 || nextCur.axis_y == -1)
+                else if (MathUtils.ApproximatelyEquals(Math.Abs(nextCur.axis_y), 1))
                 {
                     yList.Add(nextCur);
                 }
-                else if (nextCur.axis_z == 1 || nextCur.axis_z == -1)
+                else if (MathUtils.ApproximatelyEquals(Math.Abs(nextCur.axis_z), 1))
                 {
                     zList.Add(nextCur);
                 }

@@ -47,5 +47,47 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Equal(kind, holes.Single().Dimension);
             Assert.Equal(0.015, holes.Single().Depth, 9);
         }
+
+        // an axis within rounding of one still sorts the cylinders to that axis and names it
+        [Fact]
+        public void AxisWithinRoundingOfOne()
+        {
+            var curves = new[]
+            {
+                new RGCurve(0.01, 0.02, 0.02, 0, 0, 0.9999999999999998, 0.005, 0.005, true),
+                new RGCurve(0.01, 0.02, 0.005, 0, 0, 0.9999999999999998, 0.005, 0.015, true),
+            };
+            List<RGHoleInfo> holes;
+
+            Assert.Equal(1, RGHole.AnalyzeHoles(curves, out holes));
+            Assert.Equal("Axis in Z", holes.Single().Axis);
+        }
+
+        // two blind holes on one axis, from the top and from the bottom, are two holes, not paired again into a third
+        [Fact]
+        public void BlindHolesOnOneAxisAreNotPairedAgain()
+        {
+            var curves = new[]
+            {
+                new RGCurve(0.015, 0.02, 0.012, 0, 0, -1, 0.003, 0.004, false),
+                new RGCurve(0.015, 0.02, 0, 0, 0, 1, 0.003, 0.004, false),
+            };
+            List<RGHoleInfo> holes;
+
+            Assert.Equal(2, RGHole.AnalyzeHoles(curves, out holes));
+            Assert.Equal(new[] { "Drill NotThrough ", "Drill NotThrough " }, holes.Select(h => h.Dimension));
+        }
+
+        // the vertices of two curves are opposite when one is the other mirrored through the origin
+        [Theory]
+        [InlineData(-0.01, -0.02, -0.03, true)]
+        [InlineData(0.01, 0.02, -0.03, false)]
+        public void VerticesAreOpposite(double x, double y, double z, bool opposite)
+        {
+            var one = new RGCurve(0.01, 0.02, 0.03, 0, 0, 1, 0.005, 0.01, true);
+            var two = new RGCurve(x, y, z, 0, 0, 1, 0.005, 0.01, true);
+
+            Assert.Equal(opposite, one.VerticesAreOpposite(one, two));
+        }
     }
 }
