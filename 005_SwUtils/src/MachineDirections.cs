@@ -166,7 +166,7 @@ namespace SwUtils
             
             foreach (var body in bodies)
             {
-                var faces = Utils.GetFacesAsEnum(body).Except(outliningFaces).OrderByDescending(face => face.GetArea());
+                var faces = Utils.GetFacesAsEnum(body).Except(outliningFaces).OrderByDescending(face => face.GetArea()).ToArray();
                 int count = 0;
                 foreach (var face in faces)
                 {
@@ -174,12 +174,13 @@ namespace SwUtils
                     PointsCache[face] = PointsCache.ContainsKey(face) ? PointsCache[face] : SampleFaceParam(face, count < 100 ? 5 : 1, true);
                 }
 
-                IEnumerable<Point3D> allPoints = PointsCache.SelectMany(pp => pp.Value);
+                var bodyPoints = PointsCache.Where(pp => faces.Contains(pp.Key)).ToArray();
+                IEnumerable<Point3D> allPoints = bodyPoints.SelectMany(pp => pp.Value);
 
                 var faceIntersectionsArr = Utils.GetNumberOfIntersectionsFast(Triangles.ToArray(), allPoints.ToArray(), direction, mSwApp, TOLERANCE * 20, RayTraceCache);
 
                 int n = 0;
-                foreach (var face in PointsCache)
+                foreach (var face in bodyPoints)
                 {
                     foreach (var pt in face.Value)
                     {

@@ -90,6 +90,27 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Equal(dots, info.DotNumber);
         }
 
+        // each body's sampled points are traced and drawn once, not again with the next body's
+        [Fact]
+        public void DirectionOfTwoBodiesDrawsEachBodysPointsOnce()
+        {
+            Func<string, int> drawnPoints = bodies =>
+            {
+                var app = Host.Start();
+                var doc = OpenXml(app, "s3_bodies", "<feature name='Boss-Extrude1' type='Extrusion'>" + bodies + "</feature>");
+                var all = ((IPartDoc)doc).GetSolidBodiesFromPart().ToArray();
+                new MachineDirectionsHelper(app, new LargestBoxHelper(all[0], app), new Dictionary<Vector3D, ParallelRayTriIntersector>(), all.SelectMany(b => b.Tessellate()).ToArray())
+                    .AnalyzeDirection(MachineDirections_DirectionSources.Z, MachineDirections_OutputTypes.Points, MachineDirections_OutputFilters.Free, new Vector3D(), false);
+                return ((Sketch)doc.GetAllFeatures(true).Single(f => f.GetTypeName2() == "3DProfileFeature").GetSpecificFeature2()).GetSketchPointsCount2();
+            };
+            var block = "<box min='{0} 0 0' size='0.02 0.02 0.01' body='{2}'/><hole center='{1} 0.01 0.01' axis='0 0 -1' radius='0.003' depth='0.005' body='{2}'/>";
+
+            int one = drawnPoints(string.Format(block, 0, 0.01, "Body1"));
+
+            Assert.True(one > 0);
+            Assert.Equal(2 * one, drawnPoints(string.Format(block, 0, 0.01, "Body1") + string.Format(block, 0.05, 0.06, "Body2")));
+        }
+
         [Fact]
         public void RaysAlongTheBlockMeetItsTessellatedFaces()
         {
