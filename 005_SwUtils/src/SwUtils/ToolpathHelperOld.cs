@@ -182,6 +182,8 @@ namespace SwUtils
                                 meshPoint.CloseVolume3 += percentage * pointVolume;
                                 meshPoint.FarAwayVolume3 += (1 - percentage) * pointVolume;
                             }
+                            else
+                                meshPoint.CloseVolume3 += pointVolume;
                         }
                     }
                     else

@@ -111,6 +111,22 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Equal(2 * one, drawnPoints(string.Format(block, 0, 0.01, "Body1") + string.Format(block, 0.05, 0.06, "Body2")));
         }
 
+        // in a deep pocket, a tool path cell with no corner inside the part shares each corner's volume out between close by and far away
+        [Fact]
+        public void ToolPathCellsAwayFromThePartKeepTheirWholeVolume()
+        {
+            var app = Host.Start();
+            var body = ((IPartDoc)OpenXml(app, "s3_pocket", "<feature name='Boss-Extrude1' type='Extrusion'><box min='0 0 0' size='0.018 0.018 0.018'/></feature>"
+                + "<feature name='Cut-Extrude1' type='ICE'><hole center='0.009 0.009 0.018' axis='0 0 -1' radius='0.007' depth='0.0173'/></feature>")).GetSolidBodiesFromPart().Single();
+            var box = new LargestBoxHelper(body, app);
+
+            var cells = new ToolpathHelper(body, box, app).GetDirtyPoints().Where(c => c.BitsInside == 0).Select(c => new[] { c.CloseVolume2 + c.FarAwayVolume2, c.CloseVolume3 + c.FarAwayVolume3 })
+                .Concat(new ToolpathHelperOld(body, box, app).GetDirtyPoints().Where(c => c.BitsInside == 0).Select(c => new[] { c.CloseVolume2 + c.FarAwayVolume2, c.CloseVolume3 + c.FarAwayVolume3 })).ToArray();
+
+            Assert.NotEmpty(cells);
+            Assert.All(cells, c => Assert.Equal(c[0], c[1], 15));
+        }
+
         [Fact]
         public void RaysAlongTheBlockMeetItsTessellatedFaces()
         {
