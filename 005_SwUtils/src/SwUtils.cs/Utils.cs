@@ -1122,14 +1122,18 @@ namespace SwUtils
                 double x;
                 double y;
                 double z;
-                body.GetExtremePoint(1, 1, 1, out x, out y, out z);
+                body.GetExtremePoint(1, 0, 0, out x, out y, out z);
                 xmax = Math.Max(xmax, x);
+                body.GetExtremePoint(0, 1, 0, out x, out y, out z);
                 ymax = Math.Max(ymax, y);
+                body.GetExtremePoint(0, 0, 1, out x, out y, out z);
                 zmax = Math.Max(zmax, z);
 
-                body.GetExtremePoint(-1, -1, -1, out x, out y, out z);
+                body.GetExtremePoint(-1, 0, 0, out x, out y, out z);
                 xmin = Math.Min(xmin, x);
+                body.GetExtremePoint(0, -1, 0, out x, out y, out z);
                 ymin = Math.Min(ymin, y);
+                body.GetExtremePoint(0, 0, -1, out x, out y, out z);
                 zmin = Math.Min(zmin, z);
             }
 

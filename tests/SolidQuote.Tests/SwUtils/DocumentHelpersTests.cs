@@ -92,6 +92,18 @@ namespace SolidQuote.Tests.SwUtils
             Assert.Equal(hasErrors, doc.HasRebuildErrors());
         }
 
+        // the boss on the block is highest, though not furthest along the diagonal
+        [Fact]
+        public void BoundingBoxOfAllBodiesTakesEachAxisExtreme()
+        {
+            var doc = OpenText(Host.Start(), "boss.xml", "<part version='31'><feature name='Boss-Extrude1' type='Extrusion'><box min='0 0 0' size='0.1 0.05 0.02'/>"
+                + "<boss center='0.05 0.025 0.02' axis='0 0 1' radius='0.01' height='0.03'/></feature></part>");
+
+            var size = ((IPartDoc)doc).GetBoundingBoxByAllBodies();
+
+            Assert.Equal(new[] { 0.1, 0.05, 0.05 }, new[] { size.X, size.Y, size.Z }.Select(v => Math.Round(v, 9)));
+        }
+
         [Fact]
         public void VersionIsTheRevisionNumberOfSolidWorks()
         {
