@@ -1109,13 +1109,17 @@ namespace SwUtils
         public static Size3D GetBoundingBoxByAllBodies(this IPartDoc doc)
         {
             var bodies = doc.GetAllBodiesFromPart();
+            if (!bodies.Any())
+            {
+                return new Size3D();
+            }
 
-            double xmin = 0;
-            double ymin = 0;
-            double zmin = 0;
-            double xmax = 0;
-            double ymax = 0;
-            double zmax = 0;
+            double xmin = double.MaxValue;
+            double ymin = double.MaxValue;
+            double zmin = double.MaxValue;
+            double xmax = double.MinValue;
+            double ymax = double.MinValue;
+            double zmax = double.MinValue;
 
             foreach (var body in bodies)
             {
