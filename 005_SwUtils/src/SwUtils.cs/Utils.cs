@@ -1109,27 +1109,35 @@ namespace SwUtils
         public static Size3D GetBoundingBoxByAllBodies(this IPartDoc doc)
         {
             var bodies = doc.GetAllBodiesFromPart();
+            if (!bodies.Any())
+            {
+                return new Size3D();
+            }
 
-            double xmin = 0;
-            double ymin = 0;
-            double zmin = 0;
-            double xmax = 0;
-            double ymax = 0;
-            double zmax = 0;
+            double xmin = double.MaxValue;
+            double ymin = double.MaxValue;
+            double zmin = double.MaxValue;
+            double xmax = double.MinValue;
+            double ymax = double.MinValue;
+            double zmax = double.MinValue;
 
             foreach (var body in bodies)
             {
                 double x;
                 double y;
                 double z;
-                body.GetExtremePoint(1, 1, 1, out x, out y, out z);
+                body.GetExtremePoint(1, 0, 0, out x, out y, out z);
                 xmax = Math.Max(xmax, x);
+                body.GetExtremePoint(0, 1, 0, out x, out y, out z);
                 ymax = Math.Max(ymax, y);
+                body.GetExtremePoint(0, 0, 1, out x, out y, out z);
                 zmax = Math.Max(zmax, z);
 
-                body.GetExtremePoint(-1, -1, -1, out x, out y, out z);
+                body.GetExtremePoint(-1, 0, 0, out x, out y, out z);
                 xmin = Math.Min(xmin, x);
+                body.GetExtremePoint(0, -1, 0, out x, out y, out z);
                 ymin = Math.Min(ymin, y);
+                body.GetExtremePoint(0, 0, -1, out x, out y, out z);
                 zmin = Math.Min(zmin, z);
             }
 
