@@ -9,7 +9,3 @@ namespace RapidObjectModelOnClient
         public string PropertyValue { get; set; }
     }
 }
-
-// Namespaces that Utils imports; nothing of them is used beyond RapidObjectProperties.
-namespace RapidObjectModelOnClient.ixremexLogging { }
-namespace RapidObject { }

@@ -1,6 +1,4 @@
-using RapidObject;
 using RapidObjectModelOnClient;
-using RapidObjectModelOnClient.ixremexLogging;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using RapidObjectModelOnClient;
 using System;
 using System.Collections.Generic;
 using System.Linq;
