@@ -82,7 +82,7 @@ namespace Utils
         // This is an Absolute value which should be used if we are comparing two geometry values, diameter, etc.
         public static bool ApproximatelyEquals(this double a, double b)
         {
-            return a.ApproximatelyEquals(b, 10E-7);
+            return a.ApproximatelyEquals(b, DefaultTolerance);
         }
 
         // This is relative value which should be used if we are comparing the final Price from Web and Client.
@@ -104,7 +104,7 @@ namespace Utils
 
         public static bool ApproximatelyEquals(this Vector3D origin, Vector3D target)
         {
-            return origin.ApproximatelyEquals(target, 10E-7);
+            return origin.ApproximatelyEquals(target, DefaultTolerance);
         }
 
         public static bool ApproximatelyEquals(this Vector3D origin, Vector3D target, double tolerance)
