@@ -9,7 +9,7 @@ namespace Utils
     {
         public static byte[] ReadStream(this Stream stream)
         {
-            int Length = 0;
+            int totalLength = 0;
 
             try
             {
@@ -21,14 +21,14 @@ namespace Utils
                     int length = stream.Read(buffer, 0, bufferSize);
                     if (length == 0)
                         break;
-                    Length += length;
+                    totalLength += length;
                     memStream.Write(buffer, 0, length);
                 }
 
                 stream.Close();
-                byte[] result = new byte[Length];
+                byte[] result = new byte[totalLength];
                 memStream.Position = 0;
-                memStream.Read(result, 0, Length);
+                memStream.Read(result, 0, totalLength);
                 return result;
             }
             catch (Exception ex)

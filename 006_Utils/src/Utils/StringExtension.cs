@@ -74,17 +74,17 @@ namespace Utils
 
         public static string MakeEndWith(this string source, string ending, bool value = true, bool caseSensitive = true)
         {
-            StringComparison comparisionType = caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+            StringComparison comparisonType = caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
 
             if (value)
             {
-                if (source.EndsWith(ending, comparisionType))
+                if (source.EndsWith(ending, comparisonType))
                     return source;
 
                 return source + ending;
             }
             else
-                while (source.EndsWith(ending, comparisionType))
+                while (source.EndsWith(ending, comparisonType))
                     source = source.Substring(0, source.Length - ending.Length);
 
             return source;
