@@ -25,8 +25,6 @@ namespace Utils
             {
                 this.AddStream(tempStream, fileName);
             }
-
-            return;
         }
 
         public void AddStream(Stream stream, string fileName)
@@ -58,14 +56,14 @@ namespace Utils
 
             try
             {
-                using (Package npackage = Package.Open(new MemoryStream(arr), FileMode.Open, FileAccess.Read))
+                using (Package package = Package.Open(new MemoryStream(arr), FileMode.Open, FileAccess.Read))
                 {
-                    var parts = npackage.GetParts();
+                    var parts = package.GetParts();
                     foreach (var part in parts)
                     {
-                        var istream = part.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                        var b = istream.ReadStream();
-                        files.Add(Uri.UnescapeDataString(Path.GetFileName(part.Uri.ToString())), b);
+                        var partStream = part.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                        var data = partStream.ReadStream();
+                        files.Add(Uri.UnescapeDataString(Path.GetFileName(part.Uri.ToString())), data);
                     }
                 }
 
@@ -89,9 +87,9 @@ namespace Utils
             foreach (var file in files)
             {
                 var part = package.CreatePart(PackUriHelper.CreatePartUri(new Uri("/" + file.Key, UriKind.Relative)), "application/zip", CompressionOption.NotCompressed);
-                var ostream = part.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
+                var partStream = part.GetStream(System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
 
-                ostream.Write(file.Value, 0, file.Value.Length);
+                partStream.Write(file.Value, 0, file.Value.Length);
             }
 
             package.Close();
@@ -108,8 +106,8 @@ namespace Utils
             {
                 stream = new MemoryStream();
                 stream.Write(file, 0, file.Length);
-                var test = Package.Open(stream, FileMode.Open, FileAccess.Read);
-                test.Close();
+                var package = Package.Open(stream, FileMode.Open, FileAccess.Read);
+                package.Close();
                 return true;
             }
             catch
