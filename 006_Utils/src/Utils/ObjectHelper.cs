@@ -1,7 +1,6 @@
 using RapidObjectModelOnClient;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 
 namespace Utils
@@ -12,31 +11,29 @@ namespace Utils
         {
             try
             {
-                PropertyInfo[] primitiveProperties =
-                (from c in obj.GetType().GetProperties()
-                 select c).ToArray();
+                PropertyInfo[] properties = obj.GetType().GetProperties();
 
-                List<RapidObjectProperties> rEstimatorProperties = new List<RapidObjectProperties>();
+                List<RapidObjectProperties> primitiveProperties = new List<RapidObjectProperties>();
 
-                foreach (PropertyInfo cPrimitiveProperty in primitiveProperties)
+                foreach (PropertyInfo property in properties)
                 {
-                    if (cPrimitiveProperty.GetValue(obj, null) != null)
+                    if (property.GetValue(obj, null) != null)
                     {
-                        if ((cPrimitiveProperty.CanRead && cPrimitiveProperty.PropertyType.IsPrimitive) ||
-                            (cPrimitiveProperty.CanRead && cPrimitiveProperty.PropertyType.IsPublic && cPrimitiveProperty.PropertyType == typeof(string)))
+                        if ((property.CanRead && property.PropertyType.IsPrimitive) ||
+                            (property.CanRead && property.PropertyType.IsPublic && property.PropertyType == typeof(string)))
                         {
-                            rEstimatorProperties.Add(new RapidObjectProperties
+                            primitiveProperties.Add(new RapidObjectProperties
                             {
                                 OriginalClassName = originalClassName,
-                                PropertyName = cPrimitiveProperty.Name,
-                                PropertyType = cPrimitiveProperty.PropertyType.FullName,
-                                PropertyValue = cPrimitiveProperty.GetValue(obj, null).ToString()
+                                PropertyName = property.Name,
+                                PropertyType = property.PropertyType.FullName,
+                                PropertyValue = property.GetValue(obj, null).ToString()
                             });
                         }
                     }
                 }
 
-                return rEstimatorProperties;
+                return primitiveProperties;
             }
             catch (Exception ex)
             {
