@@ -16,10 +16,10 @@ namespace WpfControls
 
         public static Func<double, String> FormatCurrency
         {
-            get { return s_FormatCurrency ?? DafaultFormatCurrency; }
+            get { return s_FormatCurrency ?? DefaultFormatCurrency; }
         }
 
-        static String DafaultFormatCurrency(double value)
+        static String DefaultFormatCurrency(double value)
         {
             return "$" + value.ToString("0.00");
         }
@@ -28,11 +28,11 @@ namespace WpfControls
         {
             InitializeComponent();
             mClose_btn.Visibility = Visibility.Hidden;
-            Loaded += UserControl1_Loaded;
-            KeyDown += UserControl1_KeyDown;
+            Loaded += ToolTipControl_Loaded;
+            KeyDown += ToolTipControl_KeyDown;
         }
 
-        void UserControl1_KeyDown(object sender, KeyEventArgs e)
+        void ToolTipControl_KeyDown(object sender, KeyEventArgs e)
         {
             if ( e.Key == Key.Escape)
             {
@@ -70,7 +70,7 @@ namespace WpfControls
 
         public int CornerRadius { get { return (int)mLineBorder_brd.CornerRadius.TopLeft; } }
 
-        void UserControl1_Loaded(object sender, RoutedEventArgs e)
+        void ToolTipControl_Loaded(object sender, RoutedEventArgs e)
         {
 
         }
