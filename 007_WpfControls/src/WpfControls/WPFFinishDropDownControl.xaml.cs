@@ -35,15 +35,12 @@ namespace WpfControls
 
         public DataTable GetData()
         {
-            var dt = new DataTable();
             var ds = new DataSet();
 
             var strDataDir = AppDomain.CurrentDomain.BaseDirectory;
 
             ds.ReadXml(Path.Combine(strDataDir, "finishes.xml"));
-            dt = ds.Tables[0];
-
-            return dt;
+            return ds.Tables[0];
         }
     }
 }
