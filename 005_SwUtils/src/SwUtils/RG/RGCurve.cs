@@ -122,12 +122,12 @@ namespace SwUtils.RG
                                 Point3D measureLowPoint = Utils.ToSharpPoint(srf.Evaluate(PARM_min, VCYL_min, 0, 0) as double[]);
 
                                 Point3D measureHighPoint1 = Utils.ToSharpPoint(srf.Evaluate(0, VCYL_max, 0, 0) as double[]);
-                                Point3D measureLowPoint2 = Utils.ToSharpPoint(srf.Evaluate(Math.PI, VCYL_max, 0, 0) as double[]);
+                                Point3D measureHighPoint2 = Utils.ToSharpPoint(srf.Evaluate(Math.PI, VCYL_max, 0, 0) as double[]);
                                 Point3D measurePoint = new Point3D()
                                 {
-                                    X = (measureHighPoint1.X + measureLowPoint2.X) / 2,
-                                    Y = (measureHighPoint1.Y + measureLowPoint2.Y) / 2,
-                                    Z = (measureHighPoint1.Z + measureLowPoint2.Z) / 2
+                                    X = (measureHighPoint1.X + measureHighPoint2.X) / 2,
+                                    Y = (measureHighPoint1.Y + measureHighPoint2.Y) / 2,
+                                    Z = (measureHighPoint1.Z + measureHighPoint2.Z) / 2
                                 };
 
                                 var intersectResult = Utils.GetNumberOfIntersections(new IBody2[] { curFace.IGetBody() },
