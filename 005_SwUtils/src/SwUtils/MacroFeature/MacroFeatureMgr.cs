@@ -33,7 +33,7 @@ namespace SwUtils.MacroFeature
 					assemblyFolder + @"weld-icon.bmp",
 					assemblyFolder + @"weld-icon.bmp" // for Hover
 				};
-				IModelDoc2 modelDoc = swApp.IActiveDoc2 as IModelDoc2;
+				IModelDoc2 modelDoc = swApp.IActiveDoc2;
 				var paramNames = new string[] { "input" };
 				var paramIDs = new int[] { 0 };
 				var paramValues = new string[] { input };
@@ -63,7 +63,7 @@ namespace SwUtils.MacroFeature
 			var paramIDs = new int[] { 0 };
 			var paramValues = new string[] { input };
 			macroFeatData.SetParameters(paramNames, paramIDs, paramValues);
-			IModelDoc2 modelDoc = swApp.IActiveDoc2 as IModelDoc2;
+			IModelDoc2 modelDoc = swApp.IActiveDoc2;
 			MacroFeature.ModifyDefinition(macroFeatData, modelDoc, null);
 		}
 
@@ -84,7 +84,7 @@ namespace SwUtils.MacroFeature
 					assemblyFolder + @"spot-weld-icon.bmp",
 					assemblyFolder + @"spot-weld-icon.bmp" // for Hover
 				};
-				IModelDoc2 modelDoc = swApp.IActiveDoc2 as IModelDoc2;
+				IModelDoc2 modelDoc = swApp.IActiveDoc2;
 				var paramNames = new string[] { "sketchName", "sketchNameForSelection" };
 				var paramIDs = new int[] { 0, 0 };
 				var paramValues = new string[] { sketchName, sketchNameForSelection };
@@ -114,7 +114,7 @@ namespace SwUtils.MacroFeature
 			var paramIDs = new int[] { 0, 0 };
 			var paramValues = new string[] { sketchName, sketchNameForSelection };
 			macroFeatData.SetParameters(paramNames, paramIDs, paramValues);
-			IModelDoc2 modelDoc = swApp.IActiveDoc2 as IModelDoc2;
+			IModelDoc2 modelDoc = swApp.IActiveDoc2;
 			MacroFeature.ModifyDefinition(macroFeatData, modelDoc, null);
 		}
 	}
