@@ -39,8 +39,7 @@ namespace SwUtils.MacroFeature
 				var paramValues = new string[] { input };
 				var bodies = new IBody2[] { };
 
-				int options;
-				options = 4;
+				int options = 4;
 
 				modelDoc.FeatureManager.InsertMacroFeature3("Welding", WeldingMacroFeature.ADDIN_GID, null, paramNames, paramIDs, paramValues, null, null, bodies, iconFiles, options);
 			}
