@@ -41,7 +41,7 @@ namespace SwUtils.MacroFeature
 
 				int options = 4;
 
-				modelDoc.FeatureManager.InsertMacroFeature3("Welding", WeldingMacroFeature.ADDIN_GID, null, paramNames, paramIDs, paramValues, null, null, bodies, iconFiles, options);
+				modelDoc.FeatureManager.InsertMacroFeature3("Welding", WeldingMacroFeature.ADDIN_ID, null, paramNames, paramIDs, paramValues, null, null, bodies, iconFiles, options);
 			}
 			catch(Exception e)
 			{

@@ -20,7 +20,7 @@ namespace SwUtils.MacroFeature
 		/// The add-in's ProgId must be specified, and therefore known, from
 		/// outside the instance.
 		/// </summary>
-		internal const string ADDIN_GID = "Rapid_SM.MacroFeature.WeldingMacroFeature"; // Class CONSTANT
+		internal const string ADDIN_ID = "Rapid_SM.MacroFeature.WeldingMacroFeature"; // Class CONSTANT
 
 		/// <summary>
 		/// The GUID that uniquely identifies the add-in.
