@@ -69,10 +69,10 @@ namespace SwUtils.MacroFeature
 			{
 				byte[] feaByBlobPID = s.PersistantIdFromString();
 				var whichRefFound = 0;
-				var obj = swApp.IActiveDoc2.Extension.GetObjectByPersistReference3(feaByBlobPID, out whichRefFound);//obj = is a IFeature
+				var referencedObject = swApp.IActiveDoc2.Extension.GetObjectByPersistReference3(feaByBlobPID, out whichRefFound);//referencedObject = is a IFeature
 				if (whichRefFound == 0)
 				{
-					var entity = obj as IEntity;
+					var entity = referencedObject as IEntity;
 					if (entity != null)
 					{
 						SelectData selData = swApp.IActiveDoc2.ISelectionManager.CreateSelectData();
