@@ -128,7 +128,7 @@ namespace SwUtils.UI.PMP
             align = (int)swPropertyManagerPageControlLeftAlign_e.swControlAlign_LeftEdge;
             options = (int)(swAddControlOptions_e.swControlOptions_Visible | swAddControlOptions_e.swControlOptions_Enabled);
             // Add the selectionbox
-            mView_selBox = mMain_gr.AddControl((int)IDs.View_selBoxID, (short)controlType, "Selection", align, options, "") as
+            mView_selBox = mMain_gr.AddControl((int)IDs.View_selBoxID, controlType, "Selection", align, options, "") as
                 IPropertyManagerPageSelectionbox;
 
 
