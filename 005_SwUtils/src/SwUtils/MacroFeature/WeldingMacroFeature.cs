@@ -20,7 +20,7 @@ namespace SwUtils.MacroFeature
 		/// The add-in's ProgId must be specified, and therefore known, from
 		/// outside the instance.
 		/// </summary>
-		internal const string ADDIN_GID = "Rapid_SM.MacroFeature.WeldingMacroFeature"; // Class CONSTANT
+		internal const string ADDIN_ID = "Rapid_SM.MacroFeature.WeldingMacroFeature"; // Class CONSTANT
 
 		/// <summary>
 		/// The GUID that uniquely identifies the add-in.
@@ -69,10 +69,10 @@ namespace SwUtils.MacroFeature
 			{
 				byte[] feaByBlobPID = s.PersistantIdFromString();
 				var whichRefFound = 0;
-				var obj = swApp.IActiveDoc2.Extension.GetObjectByPersistReference3(feaByBlobPID, out whichRefFound);//obj = is a IFeature
+				var referencedObject = swApp.IActiveDoc2.Extension.GetObjectByPersistReference3(feaByBlobPID, out whichRefFound);//referencedObject = is a IFeature
 				if (whichRefFound == 0)
 				{
-					var entity = obj as IEntity;
+					var entity = referencedObject as IEntity;
 					if (entity != null)
 					{
 						SelectData selData = swApp.IActiveDoc2.ISelectionManager.CreateSelectData();
