@@ -218,7 +218,7 @@ namespace SwUtils
                 {
                     foreach (var body in bodies.Where(b => b is IBody2))
                     {
-                        var b = body as IBody2;
+                        var solidBody = body as IBody2;
 
                         double dummy;
                         double xmin;
@@ -228,12 +228,12 @@ namespace SwUtils
                         double ymax;
                         double zmax;
 
-                        b.GetExtremePoint(1, 0, 0, out xmax, out dummy, out dummy);
-                        b.GetExtremePoint(0, 1, 0, out dummy, out ymax, out dummy);
-                        b.GetExtremePoint(0, 0, 1, out dummy, out dummy, out zmax);
-                        b.GetExtremePoint(-1, 0, 0, out xmin, out dummy, out dummy);
-                        b.GetExtremePoint(0, -1, 0, out dummy, out ymin, out dummy);
-                        b.GetExtremePoint(0, 0, -1, out dummy, out dummy, out zmin);
+                        solidBody.GetExtremePoint(1, 0, 0, out xmax, out dummy, out dummy);
+                        solidBody.GetExtremePoint(0, 1, 0, out dummy, out ymax, out dummy);
+                        solidBody.GetExtremePoint(0, 0, 1, out dummy, out dummy, out zmax);
+                        solidBody.GetExtremePoint(-1, 0, 0, out xmin, out dummy, out dummy);
+                        solidBody.GetExtremePoint(0, -1, 0, out dummy, out ymin, out dummy);
+                        solidBody.GetExtremePoint(0, 0, -1, out dummy, out dummy, out zmin);
 
                         var tmpL = xmax - xmin;
                         var tmpW = ymax - ymin;
@@ -705,12 +705,12 @@ namespace SwUtils
             }
             else
             {
-                double start1;
-                double end2;
-                bool temp;
-                bool temp2;
-                curve.GetEndParams(out start1, out end2, out temp, out temp2);
-                return curve.GetLength3(start1, end2);
+                double startParam;
+                double endParam;
+                bool closed;
+                bool periodic;
+                curve.GetEndParams(out startParam, out endParam, out closed, out periodic);
+                return curve.GetLength3(startParam, endParam);
 
             }
 
@@ -914,13 +914,13 @@ namespace SwUtils
         {
             IntPtr winHandle = GetSWWindowPtr(swApp);
 
-            var armouredLock = new Object();
+            var handleWrapper = new Object();
 
             if (winHandle != IntPtr.Zero)
             {
                 WinAPI.RECT swRect = new WinAPI.RECT();
 
-                WinAPI.GetWindowRect(new HandleRef(armouredLock, winHandle), ref swRect);
+                WinAPI.GetWindowRect(new HandleRef(handleWrapper, winHandle), ref swRect);
 
                 return swRect.Center;
             }
@@ -1094,16 +1094,16 @@ namespace SwUtils
 
         internal static string BuildPath(this string Base, string ToApend, string ToAppendTwo)
         {
-            string tmp = Path.Combine(Base, ToApend);
+            string path = Path.Combine(Base, ToApend);
 
             //if path is not empty then proceed with concatination
             //this is a workaround, since the NewPath variable in the SaveNativeToDir() function is not always empty (i.e. the file is already extracted to use it)
             if (ToAppendTwo.Length > 0)
             {
-                tmp = Path.Combine(tmp, ToAppendTwo);
+                path = Path.Combine(path, ToAppendTwo);
             }
 
-            return tmp;
+            return path;
         }
 
         public static Size3D GetBoundingBoxByAllBodies(this IPartDoc doc)
@@ -1460,9 +1460,9 @@ namespace SwUtils
                     var assembly = doc as IAssemblyDoc;
                     
                     var comps = ((object[])assembly.GetComponents(false)).OfType<IComponent2>();
-                    var firstPartComp = comps.Where((x) => x.IGetModelDoc() is IPartDoc);
+                    var partComps = comps.Where((x) => x.IGetModelDoc() is IPartDoc);
 
-                    if (!firstPartComp.Any())
+                    if (!partComps.Any())
                     {
                         throw new Interop.AssemblyHasNoPartsException("The model is a sheet-metal assembly, but it has no components");
                     }
