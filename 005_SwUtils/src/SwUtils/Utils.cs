@@ -1005,17 +1005,13 @@ namespace SwUtils
 
             removeStepFileHeaders(FileName);
 
-            string Template = null;
-            Template = "B";
+            string Template = "B";
 
             int Errors = 0;
 
             object Unknown = false;
 
-            ModelDoc2 StepDoc;
-            StepDoc = swApp.LoadFile4(FileName, Template, (object)Unknown, ref Errors);
-
-            return StepDoc;
+            return swApp.LoadFile4(FileName, Template, Unknown, ref Errors);
         }
 
 
