@@ -1009,9 +1009,9 @@ namespace SwUtils
 
             int Errors = 0;
 
-            object Unknown = false;
+            object ImportData = false;
 
-            return swApp.LoadFile4(FileName, Template, Unknown, ref Errors);
+            return swApp.LoadFile4(FileName, Template, ImportData, ref Errors);
         }
 
 
