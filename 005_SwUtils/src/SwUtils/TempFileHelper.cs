@@ -98,7 +98,7 @@ namespace SwUtils
                     {
                         if (!c.IsSuppressed())
                         {
-                            ModelDoc2 model = (ModelDoc2)c.IGetModelDoc();
+                            ModelDoc2 model = c.IGetModelDoc();
 
                             string name = Path.GetFileName(model.GetPathName());
                             
@@ -166,7 +166,7 @@ namespace SwUtils
             {
                 if (!c.IsSuppressed())
                 {
-                    ModelDoc2 model = (ModelDoc2)c.IGetModelDoc();
+                    ModelDoc2 model = c.IGetModelDoc();
                     string path     = model.GetPathName();
                     filename        = Path.GetFileName(path);
                     extension       = Path.GetExtension(filename);
