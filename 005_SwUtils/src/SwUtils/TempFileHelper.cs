@@ -115,11 +115,11 @@ namespace SwUtils
             {
                 PackAndGo pack =  doc.Extension.GetPackAndGo();
                 Log.Trace("Pack and go doc number : " + pack.GetDocumentNamesCount());
-                object file;
-                pack.GetDocumentNames(out file);
-                if (file is string[])
+                object documentNames;
+                pack.GetDocumentNames(out documentNames);
+                if (documentNames is string[])
                 {
-                    foreach (string f in file as string[])
+                    foreach (string f in documentNames as string[])
                     {
                         string directory = Path.GetDirectoryName(doc.GetPathName());
                         pack.AddExternalDocuments(ObjectArrayToBStrWrapperArray(new object[]{Path.Combine(directory, f)}));
@@ -143,13 +143,13 @@ namespace SwUtils
 
         protected void CopyAssemblyFiles(IModelDoc2 doc)
         {
-            int options2 = (int)swSaveAsOptions_e.swSaveAsOptions_Silent;
+            int options = (int)swSaveAsOptions_e.swSaveAsOptions_Silent;
             int status          = 0;
             int saveErrors      = 0;
 
             if (doc.GetSaveFlag())
             {
-                doc.Save3(options2, ref status, ref saveErrors);
+                doc.Save3(options, ref status, ref saveErrors);
             }
 
             Utils.GetVersion(mSldWorks);
@@ -267,8 +267,8 @@ namespace SwUtils
             try
             {
                 int errors = 0, warnings=0;
-                string path0 = Path.GetFileName(doc.GetPathName());
-                path0 = fixFileName(path0);
+                string fileName = Path.GetFileName(doc.GetPathName());
+                fileName = fixFileName(fileName);
                 string tempPath = Path.Combine(this.mStoragePath, this.getRandomName() + ".tmp");
 
                 if (doc is IPartDoc)
@@ -288,7 +288,7 @@ namespace SwUtils
                               (int)swSaveAsOptions_e.swSaveAsOptions_Copy |
                               (int)swSaveAsOptions_e.swSaveAsOptions_AvoidRebuildOnSave;
                 doc.Extension.SaveAs(tempPath, 0, options, null, ref errors, ref warnings);
-                zip.AddFile(tempPath, path0);
+                zip.AddFile(tempPath, fileName);
                 File.Delete(tempPath);
                  
             }
@@ -305,10 +305,10 @@ namespace SwUtils
         {
             var expression = new Regex("[0-9A-Za-z.]");
             string newName = "";
-            foreach (var a in name)
+            foreach (var character in name)
             {
-                if (expression.IsMatch(a.ToString()))
-                    newName += a.ToString();
+                if (expression.IsMatch(character.ToString()))
+                    newName += character.ToString();
                 else
                     newName += "_";
             }
