@@ -1,8 +1,6 @@
 using RayTracingUtils;
-using Shared.WcfTypes.Customers;
 using Shared.WcfTypes.Materials;
 using Shared.WcfTypes.Pricing;
-using Shared.WcfTypes.WorkCenters;
 using SolidWorks.Interop.sldworks;
 using SolidWorks.Interop.swconst;
 using SwUtils.RG;
@@ -16,7 +14,6 @@ using Interop;
 using Interop.Interfaces;
 using Utils;
 using Interop.DocumentValidation;
-using Utils.Extensions;
 using Feature = SolidWorks.Interop.sldworks.Feature;
 using Point = SolidWorks.Interop.sldworks.Point;
 using Vector3D = System.Windows.Media.Media3D.Vector3D;
