@@ -97,20 +97,20 @@ namespace SwUtils
             var distinctHoles = new List<double>();
 
             Body2 currentHoleCopy = null;
-            int m = 0;
+            int holeIndex = 0;
             foreach (IBody2 holeBody in cutBodies)
             {
                 currentHoleCopy = (Body2)holeBody.ICopy();
                 if (cutBodiesTransform != null)
                     currentHoleCopy.ApplyTransform(cutBodiesTransform.IInverse());
 
-                int x = 0;
+                int cylinderIndex = 0;
                 foreach (var bendModel in bendModels)
                 {
                     if (!this.checkBodiesIntersection(bendModel, currentHoleCopy))
                     {
-                        mCylinderBends[x].IntersectsHole = true;
-                        mCylinderBends[x].HoleIntersectIndices.Add(m);
+                        mCylinderBends[cylinderIndex].IntersectsHole = true;
+                        mCylinderBends[cylinderIndex].HoleIntersectIndices.Add(holeIndex);
                         foreach (var cedge in holeBody.GetEdges() as object[])
                         {
                             if ((cedge as IEdge).GetCurveParams3().CurveType == (int)swCurveTypes_e.CIRCLE_TYPE)
@@ -124,9 +124,9 @@ namespace SwUtils
                             distinctHoles.Add(holeVol);
                         ++mHoleNearBendIssues;
                     }
-                    ++x;
+                    ++cylinderIndex;
                 }
-                ++m;
+                ++holeIndex;
             }
             mDistinctHolesNearBend = distinctHoles.Count;
         }
