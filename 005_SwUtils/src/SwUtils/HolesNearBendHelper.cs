@@ -347,8 +347,8 @@ namespace SwUtils
 
                     if (flat != null)
                     {
-                        var errorStr = string.Empty;
-                        var sup = flat.IIsSuppressed2(1, 0, ref errorStr);
+                        var configNames = string.Empty;
+                        var sup = flat.IIsSuppressed2(1, 0, ref configNames);
                         if (sup && !suppress)
                         {
                             flat.Select2(false, 0);
