@@ -348,7 +348,7 @@ namespace SwUtils
                     if (flat != null)
                     {
                         var configNames = string.Empty;
-                        var sup = flat.IIsSuppressed2(1, 0, ref configNames);
+                        var sup = flat.IIsSuppressed2((int)swInConfigurationOpts_e.swThisConfiguration, 0, ref configNames);
                         if (sup && !suppress)
                         {
                             flat.Select2(false, 0);
