@@ -100,7 +100,7 @@ namespace SwUtils
             int holeIndex = 0;
             foreach (IBody2 holeBody in cutBodies)
             {
-                currentHoleCopy = (Body2)holeBody.ICopy();
+                currentHoleCopy = holeBody.ICopy();
                 if (cutBodiesTransform != null)
                     currentHoleCopy.ApplyTransform(cutBodiesTransform.IInverse());
 
@@ -230,7 +230,7 @@ namespace SwUtils
                 var intersectError = 0;
                 
                 var intersectResult = 
-                    ((Body2)bendBody.ICopy()).IOperations2((int)swBodyOperationType_e.SWBODYINTERSECT,
+                    bendBody.ICopy().IOperations2((int)swBodyOperationType_e.SWBODYINTERSECT,
                                                     cutBody.ICopy(), out intersectError);
                 if (bendBody == null || cutBody == null)
                     throw new ArgumentNullException("One or more of the intersection bodies is null");
@@ -239,7 +239,7 @@ namespace SwUtils
                 {
                     if (intersectResult == null || Utils.ToEnumerable(intersectResult).Count<IBody2>() <= 0)
                         return true;
-                    var cutResult = ((Body2)cutBody.ICopy()).IOperations2((int)swBodyOperationType_e.SWBODYCUT,
+                    var cutResult = cutBody.ICopy().IOperations2((int)swBodyOperationType_e.SWBODYCUT,
                                                                           bendBody.ICopy(), out intersectError);
                     if (intersectError == (int)swBodyOperationError_e.swBodyOperationNoError)
                     {
@@ -314,7 +314,7 @@ namespace SwUtils
         {
             for (int i = 0; i < bodies.Count; ++i)
             {
-                bodies[i] = (IBody2)bodies[i].ICopy();
+                bodies[i] = bodies[i].ICopy();
                 bodies[i].Display3(modelDoc, 255, (int)swTempBodySelectOptions_e.swTempBodySelectOptionNone);
                 bodies[i].MaterialPropertyValues2 = material;
             }
@@ -343,7 +343,7 @@ namespace SwUtils
                         isSwitched = DocumentSwitch(doc, frame);
 
                     var flat = Utils.GetAllFeatures(doc, true).FirstOrDefault(
-                        feat => feat.GetTypeName2().ToLower() == "flatpattern") as IFeature;
+                        feat => feat.GetTypeName2().ToLower() == "flatpattern");
 
                     if (flat != null)
                     {
