@@ -237,7 +237,7 @@ namespace SwUtils
 
                 if (intersectError == (int)swBodyOperationError_e.swBodyOperationNoError)
                 {
-                    if (intersectResult == null || Utils.ToEnumerable(intersectResult).Count<IBody2>() <= 0)
+                    if (intersectResult == null || Utils.ToEnumerable(intersectResult).Count() <= 0)
                         return true;
                     var cutResult = cutBody.ICopy().IOperations2((int)swBodyOperationType_e.SWBODYCUT,
                                                                           bendBody.ICopy(), out intersectError);
@@ -249,16 +249,16 @@ namespace SwUtils
                             return false;
                         }
 
-                        if (Utils.ToEnumerable(cutResult).Count<IBody2>() == 1)
+                        if (Utils.ToEnumerable(cutResult).Count() == 1)
                         {
                             this.AddBody(bendBody, cutBody, Utils.ToEnumerable(intersectResult).First());
                             return false;
                         }
 
-                        if (Utils.ToEnumerable(cutResult).Count<IBody2>() == 2)
+                        if (Utils.ToEnumerable(cutResult).Count() == 2)
                             return true;
                         global::Utils.Log.Trace("Unable to check bodies intersection");
-                        global::Utils.Log.Trace("Something went wrong. Cut result num :" + Utils.ToEnumerable(cutResult).Count<IBody2>().ToString());
+                        global::Utils.Log.Trace("Something went wrong. Cut result num :" + Utils.ToEnumerable(cutResult).Count().ToString());
                         return true;
                     }
                     global::Utils.Log.Trace("Unable to check bodies intersection");
