@@ -17,8 +17,8 @@ namespace SwUtils
         //If true - feature is suppressed and vice versa
         private bool Supressed { //NB seems like state only shows properly on currently active configuration
             get {
-                string ss = "";
-                return mFlatPattern.IIsSuppressed2(THIS_CONFIGURATION, 0, ref ss);
+                string configNames = "";
+                return mFlatPattern.IIsSuppressed2(THIS_CONFIGURATION, 0, ref configNames);
             } set {
                 mFlatPattern.Select2(false, (int)swSelectOption_e.swSelectOptionDefault);
                 
