@@ -394,7 +394,7 @@ namespace SwUtils
                         }
                     }
 
-                    var sheetSize = new Vector3D(0, 0, 1);
+                    var sheetNormal = new Vector3D(0, 0, 1);
                     var origin = new Vector3D(0, 0, 0);
                     var minPartRectangularBox = new Size3D(Math.Abs(BoundingBox[0] - BoundingBox[3]),
                         Math.Abs(BoundingBox[1] - BoundingBox[4]),
@@ -406,7 +406,7 @@ namespace SwUtils
 
                         if (!origin.ApproximatelyEquals(direction))
                         {
-                            var partBox = copyOfModel.GetBoundingBoxByTriad(sheetSize, direction);
+                            var partBox = copyOfModel.GetBoundingBoxByTriad(sheetNormal, direction);
                             if (minPartRectangularBox.GetVolume() > partBox.GetVolume())
                             {
                                 minPartRectangularBox = partBox;
