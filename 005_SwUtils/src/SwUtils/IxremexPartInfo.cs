@@ -612,17 +612,17 @@ namespace SwUtils
 
                     if (!MathUtils.ApproximatelyEquals(maxZ - minZ, this.OriginalThickness)) return false;
 
-                    double yMax, yXMax, yMaxZ;
-                    modelCopy.GetExtremePoint(0, 1, 0, out yXMax, out yMax, out yMaxZ);
+                    double yMax, yMaxX, yMaxZ;
+                    modelCopy.GetExtremePoint(0, 1, 0, out yMaxX, out yMax, out yMaxZ);
 
-                    double yMin, yXMin, yMinZ;
-                    modelCopy.GetExtremePoint(0, -1, 0, out yXMin, out yMin, out yMinZ);
+                    double yMin, yMinX, yMinZ;
+                    modelCopy.GetExtremePoint(0, -1, 0, out yMinX, out yMin, out yMinZ);
 
-                    double xMax, yYMax, xMaxZ;
-                    modelCopy.GetExtremePoint(1, 0, 0, out xMax, out yYMax, out xMaxZ);
+                    double xMax, xMaxY, xMaxZ;
+                    modelCopy.GetExtremePoint(1, 0, 0, out xMax, out xMaxY, out xMaxZ);
 
-                    double xMin, yYMin, xMinZ;
-                    modelCopy.GetExtremePoint(-1, 0, 0, out xMin, out yYMin, out xMinZ);
+                    double xMin, xMinY, xMinZ;
+                    modelCopy.GetExtremePoint(-1, 0, 0, out xMin, out xMinY, out xMinZ);
 
                     boxLimits[0] = (xMax + xMin) / 2;
                     boxLimits[1] = (yMax + yMin) / 2;
