@@ -755,7 +755,6 @@ namespace SwUtils
                 }
                 else if (a.X <= b.X)
                 {
-                    offset = offset;
                     xOne = minX + offset;
                     yOne = a.Y + ratio * offset;
                     offset = deltaX - offset;
@@ -764,7 +763,6 @@ namespace SwUtils
                 }
                 else
                 {
-                    offset = offset;
                     xOne = maxX - offset;
                     yOne = a.Y + ratio * offset;
                     offset = deltaX - offset;
@@ -781,7 +779,6 @@ namespace SwUtils
                 }
                 else if (a.X <= b.X)
                 {
-                    offset = offset;
                     xOne = a.X + ratio * offset;
                     yOne = minY + offset;
                     offset = deltaY - offset;
@@ -790,7 +787,6 @@ namespace SwUtils
                 }
                 else
                 {
-                    offset = offset;
                     xOne = b.X + ratio * offset;
                     yOne = b.Y - offset;
                     offset = deltaY - offset;
