@@ -745,13 +745,13 @@ namespace SwUtils
 
             double ratio = 0;
 
-            bool lineIsVertical = false;
+            bool lineIsVerticalOrHorizontal = false;
             if (deltaX > deltaY)
             {
                 ratio = deltaY / deltaX;
                 if (ratio == 0)
                 {
-                    lineIsVertical = true; // line is horizontal
+                    lineIsVerticalOrHorizontal = true; // line is horizontal
                 }
                 else if (a.X <= b.X)
                 {
@@ -775,7 +775,7 @@ namespace SwUtils
                 ratio = deltaX / deltaY;
                 if (ratio == 0)
                 {
-                    lineIsVertical = true; // line is vertical
+                    lineIsVerticalOrHorizontal = true; // line is vertical
                 }
                 else if (a.X <= b.X)
                 {
@@ -795,7 +795,7 @@ namespace SwUtils
                 }
             }
 
-            if (lineIsVertical)
+            if (lineIsVerticalOrHorizontal)
             {
                 return new double[] { a.X, a.Y, b.X, b.Y }; // line is veritcal or horizontal
 
