@@ -1565,7 +1565,7 @@ namespace SwUtils
                         list_of_bodies.Add((this_feat.IGetBody2() as Body2).GetHashCode());
 
 
-                    var image_color = (PartIssueHelper.part_issues)(list_of_bodies.FindIndex(x => x == (this_feat.IGetBody2() as Body2).GetHashCode()) % 13); //<----- 13 to cycle through all colors deterministically.
+                    var image_color = (PartIssueHelper.part_issues)(list_of_bodies.FindIndex(x => x == (this_feat.IGetBody2() as Body2).GetHashCode()) % (int)PartIssueHelper.part_issues.num_issues); //<----- to cycle through all colors deterministically.
                     this.color_issue_faces(ref swApp, this_feat.GetFaces(), image_color);
                 }
                 this_feat = this_feat.IGetNextFeature() as Feature;
