@@ -353,7 +353,7 @@ namespace SwUtils
                 if (fixedFace != null)
                 {
                     var normal = fixedFace.Normal as double[];
-                    var body = fixedFace.IGetBody() as Body2;
+                    var body = fixedFace.IGetBody();
                     IBody2 copyOfModel = body.RotateIntoXY(normal, swApp, out mCutBodiesTransform);
                     if (copyOfModel == null)
                     {
@@ -1121,14 +1121,14 @@ namespace SwUtils
         public bool is_face_inner_face(IFace2 face)
         {
             if (face == null) return false;
-            for (var edgeLoop = face.IGetFirstLoop() as Loop2; edgeLoop != null; edgeLoop = edgeLoop.IGetNext() as Loop2)
+            for (var edgeLoop = face.IGetFirstLoop(); edgeLoop != null; edgeLoop = edgeLoop.IGetNext())
             {
                 var nCoEdges = edgeLoop.GetCoEdgeCount();
 
                 int j = 0;
-                for (var coedge = edgeLoop.IGetFirstCoEdge() as CoEdge; coedge != null; coedge = (j < nCoEdges) ? coedge.IGetNext() : null)
+                for (var coedge = edgeLoop.IGetFirstCoEdge(); coedge != null; coedge = (j < nCoEdges) ? coedge.IGetNext() : null)
                 {
-                    bool bIsOuterLoop = (coedge.IGetPartner() as CoEdge).IGetLoop2().IsOuter();
+                    bool bIsOuterLoop = coedge.IGetPartner().IGetLoop2().IsOuter();
                     if (!bIsOuterLoop)
                     {
                         return true;
@@ -1163,7 +1163,7 @@ namespace SwUtils
             {
                 foreach (var coEdge in item.GetCoEdgesAsEnum())
                 {
-                    var neighborLoop = ((coEdge.GetPartner() as CoEdge).IGetLoop2() as Loop2);
+                    var neighborLoop = (coEdge.GetPartner() as CoEdge).IGetLoop2();
                     HoleWalls.Add(neighborLoop.IGetFace() as IFace2);
                 }
             }
@@ -1556,19 +1556,19 @@ namespace SwUtils
             if (!EnableDfmImages) return;
             var list_of_bodies = new List<Int32>();
 
-            Feature this_feat = this.SwModelDoc.IFirstFeature() as Feature;
+            Feature this_feat = this.SwModelDoc.IFirstFeature();
             while (this_feat != null)
             {
                 if (this_feat.IGetBody() != null)
                 {
-                    if (!list_of_bodies.Contains((this_feat.IGetBody2() as Body2).GetHashCode()))
-                        list_of_bodies.Add((this_feat.IGetBody2() as Body2).GetHashCode());
+                    if (!list_of_bodies.Contains(this_feat.IGetBody2().GetHashCode()))
+                        list_of_bodies.Add(this_feat.IGetBody2().GetHashCode());
 
 
-                    var image_color = (PartIssueHelper.part_issues)(list_of_bodies.FindIndex(x => x == (this_feat.IGetBody2() as Body2).GetHashCode()) % (int)PartIssueHelper.part_issues.num_issues); //<----- to cycle through all colors deterministically.
+                    var image_color = (PartIssueHelper.part_issues)(list_of_bodies.FindIndex(x => x == this_feat.IGetBody2().GetHashCode()) % (int)PartIssueHelper.part_issues.num_issues); //<----- to cycle through all colors deterministically.
                     this.color_issue_faces(ref swApp, this_feat.GetFaces(), image_color);
                 }
-                this_feat = this_feat.IGetNextFeature() as Feature;
+                this_feat = this_feat.IGetNextFeature();
 
             }
             int i = 0;
@@ -1646,8 +1646,8 @@ namespace SwUtils
                 var surfUnderBot = faceOnPart.IGetSurface().EvaluateAtPoint(bot_sketch_points.X, bot_sketch_points.Y, bot_sketch_points.Z) as double[];
                 if (surfUnderTop != null || surfUnderBot != null)
                 {
-                    if (!thicknessIssueFeatures.Contains(faceOnPart.IGetFeature() as Feature))
-                        thicknessIssueFeatures.Add(faceOnPart.IGetFeature() as Feature);
+                    if (!thicknessIssueFeatures.Contains(faceOnPart.IGetFeature()))
+                        thicknessIssueFeatures.Add(faceOnPart.IGetFeature());
 
                     itemFound = true;
                     this.color_issue_face(ref swApp, faceOnPart, PartIssueHelper.part_issues.thickness_uniform);
