@@ -104,7 +104,7 @@ namespace SwUtils
         }
         public IEnumerable<SwBend> SwBends { get { return this.mBends ?? new List<SwBend>(); } }
 
-        public IEnumerable<IBend> Bends { get { return this.SwBends?.OfType<IBend>() ?? new IBend[0].AsEnumerable(); ; } }
+        public IEnumerable<IBend> Bends { get { return this.SwBends?.OfType<IBend>() ?? new IBend[0].AsEnumerable(); } }
 
         public double Thickness { get; set; }
 
