@@ -97,20 +97,20 @@ namespace SwUtils
             var distinctHoles = new List<double>();
 
             Body2 currentHoleCopy = null;
-            int m = 0;
+            int holeIndex = 0;
             foreach (IBody2 holeBody in cutBodies)
             {
-                currentHoleCopy = (Body2)holeBody.ICopy();
+                currentHoleCopy = holeBody.ICopy();
                 if (cutBodiesTransform != null)
                     currentHoleCopy.ApplyTransform(cutBodiesTransform.IInverse());
 
-                int x = 0;
+                int cylinderIndex = 0;
                 foreach (var bendModel in bendModels)
                 {
                     if (!this.checkBodiesIntersection(bendModel, currentHoleCopy))
                     {
-                        mCylinderBends[x].IntersectsHole = true;
-                        mCylinderBends[x].HoleIntersectIndices.Add(m);
+                        mCylinderBends[cylinderIndex].IntersectsHole = true;
+                        mCylinderBends[cylinderIndex].HoleIntersectIndices.Add(holeIndex);
                         foreach (var cedge in holeBody.GetEdges() as object[])
                         {
                             if ((cedge as IEdge).GetCurveParams3().CurveType == (int)swCurveTypes_e.CIRCLE_TYPE)
@@ -124,9 +124,9 @@ namespace SwUtils
                             distinctHoles.Add(holeVol);
                         ++mHoleNearBendIssues;
                     }
-                    ++x;
+                    ++cylinderIndex;
                 }
-                ++m;
+                ++holeIndex;
             }
             mDistinctHolesNearBend = distinctHoles.Count;
         }
@@ -230,16 +230,16 @@ namespace SwUtils
                 var intersectError = 0;
                 
                 var intersectResult = 
-                    ((Body2)bendBody.ICopy()).IOperations2((int)swBodyOperationType_e.SWBODYINTERSECT,
+                    bendBody.ICopy().IOperations2((int)swBodyOperationType_e.SWBODYINTERSECT,
                                                     cutBody.ICopy(), out intersectError);
                 if (bendBody == null || cutBody == null)
                     throw new ArgumentNullException("One or more of the intersection bodies is null");
 
                 if (intersectError == (int)swBodyOperationError_e.swBodyOperationNoError)
                 {
-                    if (intersectResult == null || Utils.ToEnumerable(intersectResult).Count<IBody2>() <= 0)
+                    if (intersectResult == null || Utils.ToEnumerable(intersectResult).Count() <= 0)
                         return true;
-                    var cutResult = ((Body2)cutBody.ICopy()).IOperations2((int)swBodyOperationType_e.SWBODYCUT,
+                    var cutResult = cutBody.ICopy().IOperations2((int)swBodyOperationType_e.SWBODYCUT,
                                                                           bendBody.ICopy(), out intersectError);
                     if (intersectError == (int)swBodyOperationError_e.swBodyOperationNoError)
                     {
@@ -249,16 +249,16 @@ namespace SwUtils
                             return false;
                         }
 
-                        if (Utils.ToEnumerable(cutResult).Count<IBody2>() == 1)
+                        if (Utils.ToEnumerable(cutResult).Count() == 1)
                         {
                             this.AddBody(bendBody, cutBody, Utils.ToEnumerable(intersectResult).First());
                             return false;
                         }
 
-                        if (Utils.ToEnumerable(cutResult).Count<IBody2>() == 2)
+                        if (Utils.ToEnumerable(cutResult).Count() == 2)
                             return true;
                         global::Utils.Log.Trace("Unable to check bodies intersection");
-                        global::Utils.Log.Trace("Something went wrong. Cut result num :" + Utils.ToEnumerable(cutResult).Count<IBody2>().ToString());
+                        global::Utils.Log.Trace("Something went wrong. Cut result num :" + Utils.ToEnumerable(cutResult).Count().ToString());
                         return true;
                     }
                     global::Utils.Log.Trace("Unable to check bodies intersection");
@@ -314,7 +314,7 @@ namespace SwUtils
         {
             for (int i = 0; i < bodies.Count; ++i)
             {
-                bodies[i] = (IBody2)bodies[i].ICopy();
+                bodies[i] = bodies[i].ICopy();
                 bodies[i].Display3(modelDoc, 255, (int)swTempBodySelectOptions_e.swTempBodySelectOptionNone);
                 bodies[i].MaterialPropertyValues2 = material;
             }
@@ -343,12 +343,12 @@ namespace SwUtils
                         isSwitched = DocumentSwitch(doc, frame);
 
                     var flat = Utils.GetAllFeatures(doc, true).FirstOrDefault(
-                        feat => feat.GetTypeName2().ToLower() == "flatpattern") as IFeature;
+                        feat => feat.GetTypeName2().ToLower() == "flatpattern");
 
                     if (flat != null)
                     {
-                        var errorStr = string.Empty;
-                        var sup = flat.IIsSuppressed2(1, 0, ref errorStr);
+                        var configNames = string.Empty;
+                        var sup = flat.IIsSuppressed2((int)swInConfigurationOpts_e.swThisConfiguration, 0, ref configNames);
                         if (sup && !suppress)
                         {
                             flat.Select2(false, 0);

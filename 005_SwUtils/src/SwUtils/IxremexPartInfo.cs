@@ -104,7 +104,7 @@ namespace SwUtils
         }
         public IEnumerable<SwBend> SwBends { get { return this.mBends ?? new List<SwBend>(); } }
 
-        public IEnumerable<IBend> Bends { get { return this.SwBends?.OfType<IBend>() ?? new IBend[0].AsEnumerable(); ; } }
+        public IEnumerable<IBend> Bends { get { return this.SwBends?.OfType<IBend>() ?? new IBend[0].AsEnumerable(); } }
 
         public double Thickness { get; set; }
 
@@ -353,7 +353,7 @@ namespace SwUtils
                 if (fixedFace != null)
                 {
                     var normal = fixedFace.Normal as double[];
-                    var body = fixedFace.IGetBody() as Body2;
+                    var body = fixedFace.IGetBody();
                     IBody2 copyOfModel = body.RotateIntoXY(normal, swApp, out mCutBodiesTransform);
                     if (copyOfModel == null)
                     {
@@ -394,7 +394,7 @@ namespace SwUtils
                         }
                     }
 
-                    var sheetSize = new Vector3D(0, 0, 1);
+                    var sheetNormal = new Vector3D(0, 0, 1);
                     var origin = new Vector3D(0, 0, 0);
                     var minPartRectangularBox = new Size3D(Math.Abs(BoundingBox[0] - BoundingBox[3]),
                         Math.Abs(BoundingBox[1] - BoundingBox[4]),
@@ -406,7 +406,7 @@ namespace SwUtils
 
                         if (!origin.ApproximatelyEquals(direction))
                         {
-                            var partBox = copyOfModel.GetBoundingBoxByTriad(sheetSize, direction);
+                            var partBox = copyOfModel.GetBoundingBoxByTriad(sheetNormal, direction);
                             if (minPartRectangularBox.GetVolume() > partBox.GetVolume())
                             {
                                 minPartRectangularBox = partBox;
@@ -612,17 +612,17 @@ namespace SwUtils
 
                     if (!MathUtils.ApproximatelyEquals(maxZ - minZ, this.OriginalThickness)) return false;
 
-                    double yMax, yXMax, yMaxZ;
-                    modelCopy.GetExtremePoint(0, 1, 0, out yXMax, out yMax, out yMaxZ);
+                    double yMax, yMaxX, yMaxZ;
+                    modelCopy.GetExtremePoint(0, 1, 0, out yMaxX, out yMax, out yMaxZ);
 
-                    double yMin, yXMin, yMinZ;
-                    modelCopy.GetExtremePoint(0, -1, 0, out yXMin, out yMin, out yMinZ);
+                    double yMin, yMinX, yMinZ;
+                    modelCopy.GetExtremePoint(0, -1, 0, out yMinX, out yMin, out yMinZ);
 
-                    double xMax, yYMax, xMaxZ;
-                    modelCopy.GetExtremePoint(1, 0, 0, out xMax, out yYMax, out xMaxZ);
+                    double xMax, xMaxY, xMaxZ;
+                    modelCopy.GetExtremePoint(1, 0, 0, out xMax, out xMaxY, out xMaxZ);
 
-                    double xMin, yYMin, xMinZ;
-                    modelCopy.GetExtremePoint(-1, 0, 0, out xMin, out yYMin, out xMinZ);
+                    double xMin, xMinY, xMinZ;
+                    modelCopy.GetExtremePoint(-1, 0, 0, out xMin, out xMinY, out xMinZ);
 
                     boxLimits[0] = (xMax + xMin) / 2;
                     boxLimits[1] = (yMax + yMin) / 2;
@@ -745,17 +745,16 @@ namespace SwUtils
 
             double ratio = 0;
 
-            bool lineIsVertical = false;
+            bool lineIsVerticalOrHorizontal = false;
             if (deltaX > deltaY)
             {
                 ratio = deltaY / deltaX;
                 if (ratio == 0)
                 {
-                    lineIsVertical = true; // line is horizontal
+                    lineIsVerticalOrHorizontal = true; // line is horizontal
                 }
                 else if (a.X <= b.X)
                 {
-                    offset = offset;
                     xOne = minX + offset;
                     yOne = a.Y + ratio * offset;
                     offset = deltaX - offset;
@@ -764,7 +763,6 @@ namespace SwUtils
                 }
                 else
                 {
-                    offset = offset;
                     xOne = maxX - offset;
                     yOne = a.Y + ratio * offset;
                     offset = deltaX - offset;
@@ -777,11 +775,10 @@ namespace SwUtils
                 ratio = deltaX / deltaY;
                 if (ratio == 0)
                 {
-                    lineIsVertical = true; // line is vertical
+                    lineIsVerticalOrHorizontal = true; // line is vertical
                 }
                 else if (a.X <= b.X)
                 {
-                    offset = offset;
                     xOne = a.X + ratio * offset;
                     yOne = minY + offset;
                     offset = deltaY - offset;
@@ -790,7 +787,6 @@ namespace SwUtils
                 }
                 else
                 {
-                    offset = offset;
                     xOne = b.X + ratio * offset;
                     yOne = b.Y - offset;
                     offset = deltaY - offset;
@@ -799,7 +795,7 @@ namespace SwUtils
                 }
             }
 
-            if (lineIsVertical)
+            if (lineIsVerticalOrHorizontal)
             {
                 return new double[] { a.X, a.Y, b.X, b.Y }; // line is veritcal or horizontal
 
@@ -1125,14 +1121,14 @@ namespace SwUtils
         public bool is_face_inner_face(IFace2 face)
         {
             if (face == null) return false;
-            for (var edgeLoop = face.IGetFirstLoop() as Loop2; edgeLoop != null; edgeLoop = edgeLoop.IGetNext() as Loop2)
+            for (var edgeLoop = face.IGetFirstLoop(); edgeLoop != null; edgeLoop = edgeLoop.IGetNext())
             {
                 var nCoEdges = edgeLoop.GetCoEdgeCount();
 
                 int j = 0;
-                for (var coedge = edgeLoop.IGetFirstCoEdge() as CoEdge; coedge != null; coedge = (j < nCoEdges) ? coedge.IGetNext() : null)
+                for (var coedge = edgeLoop.IGetFirstCoEdge(); coedge != null; coedge = (j < nCoEdges) ? coedge.IGetNext() : null)
                 {
-                    bool bIsOuterLoop = (coedge.IGetPartner() as CoEdge).IGetLoop2().IsOuter();
+                    bool bIsOuterLoop = coedge.IGetPartner().IGetLoop2().IsOuter();
                     if (!bIsOuterLoop)
                     {
                         return true;
@@ -1167,7 +1163,7 @@ namespace SwUtils
             {
                 foreach (var coEdge in item.GetCoEdgesAsEnum())
                 {
-                    var neighborLoop = ((coEdge.GetPartner() as CoEdge).IGetLoop2() as Loop2);
+                    var neighborLoop = (coEdge.GetPartner() as CoEdge).IGetLoop2();
                     HoleWalls.Add(neighborLoop.IGetFace() as IFace2);
                 }
             }
@@ -1560,19 +1556,19 @@ namespace SwUtils
             if (!EnableDfmImages) return;
             var list_of_bodies = new List<Int32>();
 
-            Feature this_feat = this.SwModelDoc.IFirstFeature() as Feature;
+            Feature this_feat = this.SwModelDoc.IFirstFeature();
             while (this_feat != null)
             {
                 if (this_feat.IGetBody() != null)
                 {
-                    if (!list_of_bodies.Contains((this_feat.IGetBody2() as Body2).GetHashCode()))
-                        list_of_bodies.Add((this_feat.IGetBody2() as Body2).GetHashCode());
+                    if (!list_of_bodies.Contains(this_feat.IGetBody2().GetHashCode()))
+                        list_of_bodies.Add(this_feat.IGetBody2().GetHashCode());
 
 
-                    var image_color = (PartIssueHelper.part_issues)(list_of_bodies.FindIndex(x => x == (this_feat.IGetBody2() as Body2).GetHashCode()) % 13); //<----- 13 to cycle through all colors deterministically.
+                    var image_color = (PartIssueHelper.part_issues)(list_of_bodies.FindIndex(x => x == this_feat.IGetBody2().GetHashCode()) % (int)PartIssueHelper.part_issues.num_issues); //<----- to cycle through all colors deterministically.
                     this.color_issue_faces(ref swApp, this_feat.GetFaces(), image_color);
                 }
-                this_feat = this_feat.IGetNextFeature() as Feature;
+                this_feat = this_feat.IGetNextFeature();
 
             }
             int i = 0;
@@ -1650,8 +1646,8 @@ namespace SwUtils
                 var surfUnderBot = faceOnPart.IGetSurface().EvaluateAtPoint(bot_sketch_points.X, bot_sketch_points.Y, bot_sketch_points.Z) as double[];
                 if (surfUnderTop != null || surfUnderBot != null)
                 {
-                    if (!thicknessIssueFeatures.Contains(faceOnPart.IGetFeature() as Feature))
-                        thicknessIssueFeatures.Add(faceOnPart.IGetFeature() as Feature);
+                    if (!thicknessIssueFeatures.Contains(faceOnPart.IGetFeature()))
+                        thicknessIssueFeatures.Add(faceOnPart.IGetFeature());
 
                     itemFound = true;
                     this.color_issue_face(ref swApp, faceOnPart, PartIssueHelper.part_issues.thickness_uniform);
