@@ -94,7 +94,7 @@ namespace SwUtils
             if (curve.IsCircle())
             {
                 var circleParams = curve.CircleParams as double[];
-                if (circleParams[6] < 0.0015239999976835198)
+                if (circleParams[6] < MINIMUM_ALLOWED_CORNER_RADIUS)
                     return true;
                 return false;
             }
@@ -109,14 +109,14 @@ namespace SwUtils
             if (surf.IsCone())
             {
                 var coneParams = surf.ConeParams as double[];
-                if (coneParams[6] < 0.0015239999976835198)
+                if (coneParams[6] < MINIMUM_ALLOWED_CORNER_RADIUS)
                     isInsideCorner = true;
             }
 
             if (surf.IsCylinder())
             {
                 var cylinderParams = surf.CylinderParams as double[];
-                if (cylinderParams[6] < 0.0015239999976835198)
+                if (cylinderParams[6] < MINIMUM_ALLOWED_CORNER_RADIUS)
                     isInsideCorner = true;
             }
 
