@@ -224,8 +224,8 @@ namespace SwUtils
         /// <returns></returns>
         int MarkHardFilterHoles(byte[,] map, byte mark)
         {
-            var maxU = map.GetLowerBound(0);
-            var maxV = map.GetLowerBound(1);
+            var uMin = map.GetLowerBound(0);
+            var vMin = map.GetLowerBound(1);
 
             var uMax = map.GetUpperBound(0);
             var vMax = map.GetUpperBound(1);
@@ -236,9 +236,9 @@ namespace SwUtils
             // loop thru U lanes
             //
 
-            for (int u = maxU; u <= uMax; u++)
+            for (int u = uMin; u <= uMax; u++)
             {
-                int i = maxV;
+                int i = vMin;
                 while (i <= vMax && map[u, i] != 1)
                 {
                     map[u, i] = mark;
@@ -249,7 +249,7 @@ namespace SwUtils
                 if (i <= vMax)
                 {
                     i = vMax;
-                    while (i > maxV && map[u, i] != 1)
+                    while (i > vMin && map[u, i] != 1)
                     {
                         map[u, i] = mark;
                         --i;
@@ -262,9 +262,9 @@ namespace SwUtils
             //
             // loop thru v lanes
             //
-            for (int v = maxV; v <= vMax; v++)
+            for (int v = vMin; v <= vMax; v++)
             {
-                int i = maxU;
+                int i = uMin;
                 while (i <= uMax && map[i, v] != 1)
                 {
                     if (map[i, v] == 0)
@@ -278,7 +278,7 @@ namespace SwUtils
                 if (i <= uMax)
                 {
                     i = uMax;
-                    while (i > maxU && map[i, v] != 1)
+                    while (i > uMin && map[i, v] != 1)
                     {
                         if (map[i, v] == 0)
                         {
@@ -310,17 +310,17 @@ namespace SwUtils
         int MarkSoftFilterHoles(byte[,] map, int minBodyU, int maxBodyU, int minBodyV, int maxBodyV, byte mark)
         {
 
-            var maxU = map.GetLowerBound(0);
-            var maxV = map.GetLowerBound(1);
+            var uMin = map.GetLowerBound(0);
+            var vMin = map.GetLowerBound(1);
 
             var uMax = map.GetUpperBound(0);
             var vMax = map.GetUpperBound(1);
 
             int filteredAreas = 0;
 
-            for (int u = maxU; u <= uMax; u++)
+            for (int u = uMin; u <= uMax; u++)
             {
-                for (int v = maxV; v <= vMax; v++)
+                for (int v = vMin; v <= vMax; v++)
                 {
                     if (u >= minBodyU && u <= maxBodyU && v >= minBodyV && v <= maxBodyV)
                         continue; // body area, ignore
