@@ -117,15 +117,15 @@ namespace SwUtils
                     var res = surface.GetClosestPointOn(extremePoint.X, extremePoint.Y, extremePoint.Z) as double[];
                     var u = res[3];
                     var v = res[4];
-                    v1 = Math.Min(v1, u);
-                    u1 = Math.Min(u1, v);
+                    u1 = Math.Min(u1, u);
+                    v1 = Math.Min(v1, v);
                     u2 = Math.Max(u2, u);
                     v2 = Math.Max(v2, v);
                 }
 
                 var origin = Utils.ToSharpPoint(surface.Evaluate(0, 0, 0, 0) as double[]);
-                var pointOnX = Utils.ToSharpPoint(surface.Evaluate(u2 - v1, 0, 0, 0) as double[]);
-                var pointOnY = Utils.ToSharpPoint(surface.Evaluate(0, v2 - u1, 0, 0) as double[]);
+                var pointOnX = Utils.ToSharpPoint(surface.Evaluate(u2 - u1, 0, 0, 0) as double[]);
+                var pointOnY = Utils.ToSharpPoint(surface.Evaluate(0, v2 - v1, 0, 0) as double[]);
 
                 var length = (origin - pointOnX).Length;
                 var width = (origin - pointOnY).Length;
@@ -138,8 +138,8 @@ namespace SwUtils
                 var xsteps = 20;
                 var ysteps = 20;
 
-                var xstepsSize = (u2 - v1) / (xsteps - 1);
-                var ystepsSize = (v2 - u1) / (ysteps - 1);
+                var xstepsSize = (u2 - u1) / (xsteps - 1);
+                var ystepsSize = (v2 - v1) / (ysteps - 1);
 
                 var map = new byte[xsteps, ysteps];
 
@@ -156,7 +156,7 @@ namespace SwUtils
                     for (int y = 0; y < ysteps; y++)
                     {
                         var planarGridPoint = Utils.ToSharpPoint(surface
-                            .Evaluate(v1 + xstepsSize * x, u1 + ystepsSize * y, 0, 0) as double[]);
+                            .Evaluate(u1 + xstepsSize * x, v1 + ystepsSize * y, 0, 0) as double[]);
 
                         points.Add(planarGridPoint);
 
