@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Media.Media3D;
 using System;
 using RayTracingUtils;
+using SolidWorks.Interop.sldworks;
 using Utils;
 
 namespace SwUtils
@@ -23,12 +24,12 @@ namespace SwUtils
         private const int NUMBER_OF_POINTS_ON_EDGE = 3;
         private const int NUMBER_OF_POINTS_CROSS_EDGE = 3;
 
-        private global::SolidWorks.Interop.sldworks.ISldWorks mSwApp;
+        private ISldWorks mSwApp;
         private IEnumerable<Vector3D> mDirections;
         public Dictionary<Vector3D, ParallelRayTriIntersector> RayTraceCache = new Dictionary<Vector3D, ParallelRayTriIntersector>();
         private IEnumerable<Triangle> Tessellation;
 
-        public MachineVolumeHelper(global::SolidWorks.Interop.sldworks.ISldWorks swApp
+        public MachineVolumeHelper(ISldWorks swApp
             , IEnumerable<Vector3D> directions
             , LargestBoxHelper boxHelper
             , Dictionary<Vector3D, ParallelRayTriIntersector> rayTraceCache
@@ -44,7 +45,7 @@ namespace SwUtils
 
         private void CalculateVolumes()
         {
-            var body = Utils.GetSingleSolidBody(mSwApp.IActiveDoc2 as global::SolidWorks.Interop.sldworks.IPartDoc);
+            var body = Utils.GetSingleSolidBody(mSwApp.IActiveDoc2 as IPartDoc);
 
             //
             // get the longest direction
@@ -64,23 +65,23 @@ namespace SwUtils
             RoughCutVolume = sortedBoxVolume - ThickenedBodyVolume - maxInfo.Item1;
         }
 
-        private double GetTHickenedBodyVlolume(global::SolidWorks.Interop.sldworks.IBody2 body)
+        private double GetTHickenedBodyVlolume(IBody2 body)
         {
             var model = mSwApp.IActiveDoc2;
             var mark = model.ISelectionManager.CreateSelectData();
             mark.Mark = 1;
             foreach (var face in Utils.GetFacesAsEnum(body))
-                (face as global::SolidWorks.Interop.sldworks.IEntity).Select4(true, mark);
-            (model.FeatureManager.InsertSewRefSurface(true, false, false, 1e-05, 1e-05) as global::SolidWorks.Interop.sldworks.IEntity).Select4(false, mark);
+                (face as IEntity).Select4(true, mark);
+            (model.FeatureManager.InsertSewRefSurface(true, false, false, 1e-05, 1e-05) as IEntity).Select4(false, mark);
             model.FeatureManager.FeatureBossThicken(Utils.MachiningMaterialMargin, 0, 96, false, true, true, true);
             model.ClearSelection2(true);
-            return Utils.GetVolume(Utils.GetSingleSolidBody(mSwApp.IActiveDoc2 as global::SolidWorks.Interop.sldworks.IPartDoc));
+            return Utils.GetVolume(Utils.GetSingleSolidBody(mSwApp.IActiveDoc2 as IPartDoc));
         }
 
         private Tuple<double, double> FindSlug(Vector3D direction)
         {
             
-            var bdies = Utils.GetSolidBodiesFromPart(mSwApp.IActiveDoc2 as global::SolidWorks.Interop.sldworks.IPartDoc);
+            var bdies = Utils.GetSolidBodiesFromPart(mSwApp.IActiveDoc2 as IPartDoc);
             Vector3D opisiteDir = direction;
             opisiteDir.Negate();
 
@@ -338,7 +339,7 @@ namespace SwUtils
             return filteredAreas;
         }
 
-        private global::SolidWorks.Interop.sldworks.ISurface CreatePlanarSurface(Vector3D normal
+        private ISurface CreatePlanarSurface(Vector3D normal
             , Point3D pointOnSurface, ref Vector3D firstAxis, out Vector3D secondAxis)
         {
             if (firstAxis.Length == 0)
@@ -371,7 +372,7 @@ namespace SwUtils
             return mSwApp.IGetModeler().CreatePlanarSurface2(
                 new[] { pointOnSurface.X, pointOnSurface.Y, pointOnSurface.Z },
                 Utils.ToArray(normal),
-                Utils.ToArray(firstAxis)) as global::SolidWorks.Interop.sldworks.ISurface;
+                Utils.ToArray(firstAxis)) as ISurface;
         }
     }
 }
