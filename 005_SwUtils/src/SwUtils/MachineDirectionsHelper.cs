@@ -154,8 +154,8 @@ namespace SwUtils
         private Vector3D GetNormalFromSelectedFace()
         {
             var doc = mSwApp.IActiveDoc2;
-            var pointArr = (doc.ISelectionManager).GetSelectedObject6(1, 0) as IFace2;
-            var normal = pointArr.Normal as double[];
+            var selectedFace = (doc.ISelectionManager).GetSelectedObject6(1, 0) as IFace2;
+            var normal = selectedFace.Normal as double[];
             return new Vector3D(normal[0], normal[1], normal[2]);
         }
 
