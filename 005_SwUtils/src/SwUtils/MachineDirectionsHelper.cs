@@ -228,13 +228,13 @@ namespace SwUtils
             var minXMagnitude = Vector3D.DotProduct(xExtremePoint, negativeXAxis); // using only to reduce operations in cycle below
             var maxXMagnitude = Vector3D.DotProduct(posExtremePoint, boxXAxis); // using only to reduce operations in cycle below
             var yExtremePoint = Utils.GetExtremePoint(mainBody, negativeYAxis).ToVector();
-            var posYAxis = Utils.GetExtremePoint(mainBody, boxYAxis).ToVector();
+            var posYExtremePoint = Utils.GetExtremePoint(mainBody, boxYAxis).ToVector();
             var minYMagnitude = Vector3D.DotProduct(yExtremePoint, negativeYAxis); // using only to reduce operations in cycle below
-            var maxYMagnitude = Vector3D.DotProduct(posYAxis, boxYAxis); // using only to reduce operations in cycle below
+            var maxYMagnitude = Vector3D.DotProduct(posYExtremePoint, boxYAxis); // using only to reduce operations in cycle below
             var zExtremePoint = Utils.GetExtremePoint(mainBody, negativeZAxis).ToVector();
-            var zAxis = Utils.GetExtremePoint(mainBody, boxZAxis).ToVector();
+            var posZExtremePoint = Utils.GetExtremePoint(mainBody, boxZAxis).ToVector();
             var minZMagnitude = Vector3D.DotProduct(zExtremePoint, negativeZAxis); // using only to reduce operations in cycle below
-            var maxZMagnitude = Vector3D.DotProduct(zAxis, boxZAxis); // using only to reduce operations in cycle below
+            var maxZMagnitude = Vector3D.DotProduct(posZExtremePoint, boxZAxis); // using only to reduce operations in cycle below
             foreach (var face in faces)
             {
                 if (face.IsPlanar())
