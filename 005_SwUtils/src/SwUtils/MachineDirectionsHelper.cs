@@ -285,18 +285,18 @@ namespace SwUtils
             if (face.IGetSurface().IsCylinder())
                 times *= 5;
             var surface = face.IGetSurface();
-            var eval = face.GetUVBounds() as double[];
+            var uvBounds = face.GetUVBounds() as double[];
             List<Point3D> result = new List<Point3D>();
             for (int i = 1; i <= splitNumber; i++)
             {
-                var a = eval[0];
-                var b = (eval[1] - a) / (splitNumber + 1) * i;
+                var uMin = uvBounds[0];
+                var uOffset = (uvBounds[1] - uMin) / (splitNumber + 1) * i;
                 for (int j = 1; j <= splitNumber; j++)
                 {
-                    var c = eval[2];
-                    var d = (eval[3] - c) / (splitNumber + 1) * j;
+                    var vMin = uvBounds[2];
+                    var vOffset = (uvBounds[3] - vMin) / (splitNumber + 1) * j;
 
-                    double[] desiredPoint = surface.Evaluate(a + b, c + d, 0, 0) as double[];
+                    double[] desiredPoint = surface.Evaluate(uMin + uOffset, vMin + vOffset, 0, 0) as double[];
                     if (forcePointsOnTheFace)
                     {
                         var testRes = face.GetClosestPointOn(desiredPoint[0], desiredPoint[1], desiredPoint[2]) as double[];
