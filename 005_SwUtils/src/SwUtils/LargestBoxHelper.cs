@@ -50,23 +50,23 @@ namespace SwUtils
                 }
             }
 
-            List<Vector3D> metaFaces = edges.OrderByDescending(e => e.GetLength(swApp)).Select(edge => edge.GetDirection()).ToList();
-            if (metaFaces.Count < 5)
+            List<Vector3D> metaEdges = edges.OrderByDescending(e => e.GetLength(swApp)).Select(edge => edge.GetDirection()).ToList();
+            if (metaEdges.Count < 5)
             {
-                metaFaces.Add(MathUtils.Standard_X);
-                metaFaces.Add(MathUtils.Standard_Y);
-                metaFaces.Add(MathUtils.Standard_Z);
+                metaEdges.Add(MathUtils.Standard_X);
+                metaEdges.Add(MathUtils.Standard_Y);
+                metaEdges.Add(MathUtils.Standard_Z);
             }
             var minSize = originalBody.GetBoundingBox();
             var minAxisInfo = new List<KeyValuePair<Vector3D, double>> { new KeyValuePair<Vector3D, double>(MathUtils.Standard_X, minSize.X),
             new KeyValuePair<Vector3D, double>(MathUtils.Standard_Y, minSize.Y), 
             new KeyValuePair<Vector3D, double>(MathUtils.Standard_Z, minSize.Z)};
 
-            var sortedMetaVFaces = faces.Select(x => x.GetNormal()).Take(7);
-            var sortedMetaFaces = metaFaces.Take(7);
-            foreach (var metaFace in sortedMetaVFaces)
+            var sortedMetaFaces = faces.Select(x => x.GetNormal()).Take(7);
+            var sortedMetaEdges = metaEdges.Take(7);
+            foreach (var metaFace in sortedMetaFaces)
             {
-                foreach (var metaEdge in sortedMetaFaces)
+                foreach (var metaEdge in sortedMetaEdges)
                 {
                     var normal = metaEdge - System.Windows.Media.Media3D.Vector3D.DotProduct(metaEdge, metaFace) * metaFace;
                     if (MathUtils.ApproximatelyEquals(normal, default(Vector3D))) { continue; }
