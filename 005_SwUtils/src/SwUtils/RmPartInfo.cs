@@ -733,7 +733,7 @@ namespace SwUtils
                 {
                     TotalNumberOfFaces++;
                     double area = face.GetArea();
-                    Surface surface = (Surface)face.IGetSurface();
+                    Surface surface = face.IGetSurface();
                     if (area > largestFaceArea && surface.IsPlane() && face.HasInnerLoops())
                     {
                         largestFaceArea = area;
