@@ -393,7 +393,7 @@ namespace SwUtils
         public void CreateTransformedBody()
         {
             var newpart = mSwApp.IActiveDoc as IPartDoc;
-            newpart.CreateFeatureFromBody3((object)mTransformedBody, false, 0);
+            newpart.CreateFeatureFromBody3(mTransformedBody, false, 0);
         }
 
         public void CreateMeshPointBody(MeshPoint point)
@@ -402,7 +402,7 @@ namespace SwUtils
             var dimensions = new double[] { boxPoint.X, boxPoint.Y, boxPoint.Z, 0, 0, 1, mXStep.Length, mYStep.Length, mZStep.Length };
             var meshPointBody = (Body2)mSwApp.IGetModeler().CreateBodyFromBox3(dimensions);
             var newpart = mSwApp.IActiveDoc2 as IPartDoc;
-            newpart.CreateFeatureFromBody3((object)meshPointBody, false, 0);
+            newpart.CreateFeatureFromBody3(meshPointBody, false, 0);
         }
         #endregion
 
