@@ -194,7 +194,7 @@ namespace SwUtils
 
 		public static void DrawCone()
 		{
-			var red = new AutoColor (0, 255, 0);
+			var green = new AutoColor (0, 255, 0);
 
 			glShadeModel((int)Shading.GL_SMOOTH);
 			glFrontFace ((int)WindingDirection.GL_CW);
@@ -222,7 +222,7 @@ namespace SwUtils
 			glEnd();
 			depth.End();
 			glDisable(0xB44); // GL_CULL_FACE
-			red.End();
+			green.End();
 		}
 
 		public static void DrawPoints (Point3D[] points) {
