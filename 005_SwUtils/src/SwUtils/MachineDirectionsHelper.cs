@@ -154,8 +154,8 @@ namespace SwUtils
         private Vector3D GetNormalFromSelectedFace()
         {
             var doc = mSwApp.IActiveDoc2;
-            var pointArr = (doc.ISelectionManager).GetSelectedObject6(1, 0) as IFace2;
-            var normal = pointArr.Normal as double[];
+            var selectedFace = (doc.ISelectionManager).GetSelectedObject6(1, 0) as IFace2;
+            var normal = selectedFace.Normal as double[];
             return new Vector3D(normal[0], normal[1], normal[2]);
         }
 
@@ -228,13 +228,13 @@ namespace SwUtils
             var minXMagnitude = Vector3D.DotProduct(xExtremePoint, negativeXAxis); // using only to reduce operations in cycle below
             var maxXMagnitude = Vector3D.DotProduct(posExtremePoint, boxXAxis); // using only to reduce operations in cycle below
             var yExtremePoint = Utils.GetExtremePoint(mainBody, negativeYAxis).ToVector();
-            var posYAxis = Utils.GetExtremePoint(mainBody, boxYAxis).ToVector();
+            var posYExtremePoint = Utils.GetExtremePoint(mainBody, boxYAxis).ToVector();
             var minYMagnitude = Vector3D.DotProduct(yExtremePoint, negativeYAxis); // using only to reduce operations in cycle below
-            var maxYMagnitude = Vector3D.DotProduct(posYAxis, boxYAxis); // using only to reduce operations in cycle below
+            var maxYMagnitude = Vector3D.DotProduct(posYExtremePoint, boxYAxis); // using only to reduce operations in cycle below
             var zExtremePoint = Utils.GetExtremePoint(mainBody, negativeZAxis).ToVector();
-            var zAxis = Utils.GetExtremePoint(mainBody, boxZAxis).ToVector();
+            var posZExtremePoint = Utils.GetExtremePoint(mainBody, boxZAxis).ToVector();
             var minZMagnitude = Vector3D.DotProduct(zExtremePoint, negativeZAxis); // using only to reduce operations in cycle below
-            var maxZMagnitude = Vector3D.DotProduct(zAxis, boxZAxis); // using only to reduce operations in cycle below
+            var maxZMagnitude = Vector3D.DotProduct(posZExtremePoint, boxZAxis); // using only to reduce operations in cycle below
             foreach (var face in faces)
             {
                 if (face.IsPlanar())
@@ -285,18 +285,18 @@ namespace SwUtils
             if (face.IGetSurface().IsCylinder())
                 times *= 5;
             var surface = face.IGetSurface();
-            var eval = face.GetUVBounds() as double[];
+            var uvBounds = face.GetUVBounds() as double[];
             List<Point3D> result = new List<Point3D>();
             for (int i = 1; i <= splitNumber; i++)
             {
-                var a = eval[0];
-                var b = (eval[1] - a) / (splitNumber + 1) * i;
+                var uMin = uvBounds[0];
+                var uOffset = (uvBounds[1] - uMin) / (splitNumber + 1) * i;
                 for (int j = 1; j <= splitNumber; j++)
                 {
-                    var c = eval[2];
-                    var d = (eval[3] - c) / (splitNumber + 1) * j;
+                    var vMin = uvBounds[2];
+                    var vOffset = (uvBounds[3] - vMin) / (splitNumber + 1) * j;
 
-                    double[] desiredPoint = surface.Evaluate(a + b, c + d, 0, 0) as double[];
+                    double[] desiredPoint = surface.Evaluate(uMin + uOffset, vMin + vOffset, 0, 0) as double[];
                     if (forcePointsOnTheFace)
                     {
                         var testRes = face.GetClosestPointOn(desiredPoint[0], desiredPoint[1], desiredPoint[2]) as double[];

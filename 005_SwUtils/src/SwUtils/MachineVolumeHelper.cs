@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Media.Media3D;
 using System;
 using RayTracingUtils;
+using SolidWorks.Interop.sldworks;
 using Utils;
 
 namespace SwUtils
@@ -23,12 +24,12 @@ namespace SwUtils
         private const int NUMBER_OF_POINTS_ON_EDGE = 3;
         private const int NUMBER_OF_POINTS_CROSS_EDGE = 3;
 
-        private global::SolidWorks.Interop.sldworks.ISldWorks mSwApp;
+        private ISldWorks mSwApp;
         private IEnumerable<Vector3D> mDirections;
         public Dictionary<Vector3D, ParallelRayTriIntersector> RayTraceCache = new Dictionary<Vector3D, ParallelRayTriIntersector>();
         private IEnumerable<Triangle> Tessellation;
 
-        public MachineVolumeHelper(global::SolidWorks.Interop.sldworks.ISldWorks swApp
+        public MachineVolumeHelper(ISldWorks swApp
             , IEnumerable<Vector3D> directions
             , LargestBoxHelper boxHelper
             , Dictionary<Vector3D, ParallelRayTriIntersector> rayTraceCache
@@ -44,7 +45,7 @@ namespace SwUtils
 
         private void CalculateVolumes()
         {
-            var body = Utils.GetSingleSolidBody(mSwApp.IActiveDoc2 as global::SolidWorks.Interop.sldworks.IPartDoc);
+            var body = Utils.GetSingleSolidBody(mSwApp.IActiveDoc2 as IPartDoc);
 
             //
             // get the longest direction
@@ -64,23 +65,23 @@ namespace SwUtils
             RoughCutVolume = sortedBoxVolume - ThickenedBodyVolume - maxInfo.Item1;
         }
 
-        private double GetTHickenedBodyVlolume(global::SolidWorks.Interop.sldworks.IBody2 body)
+        private double GetTHickenedBodyVlolume(IBody2 body)
         {
             var model = mSwApp.IActiveDoc2;
             var mark = model.ISelectionManager.CreateSelectData();
             mark.Mark = 1;
             foreach (var face in Utils.GetFacesAsEnum(body))
-                (face as global::SolidWorks.Interop.sldworks.IEntity).Select4(true, mark);
-            (model.FeatureManager.InsertSewRefSurface(true, false, false, 1e-05, 1e-05) as global::SolidWorks.Interop.sldworks.IEntity).Select4(false, mark);
+                (face as IEntity).Select4(true, mark);
+            (model.FeatureManager.InsertSewRefSurface(true, false, false, 1e-05, 1e-05) as IEntity).Select4(false, mark);
             model.FeatureManager.FeatureBossThicken(Utils.MachiningMaterialMargin, 0, 96, false, true, true, true);
             model.ClearSelection2(true);
-            return Utils.GetVolume(Utils.GetSingleSolidBody(mSwApp.IActiveDoc2 as global::SolidWorks.Interop.sldworks.IPartDoc));
+            return Utils.GetVolume(Utils.GetSingleSolidBody(mSwApp.IActiveDoc2 as IPartDoc));
         }
 
         private Tuple<double, double> FindSlug(Vector3D direction)
         {
             
-            var bdies = Utils.GetSolidBodiesFromPart(mSwApp.IActiveDoc2 as global::SolidWorks.Interop.sldworks.IPartDoc);
+            var bdies = Utils.GetSolidBodiesFromPart(mSwApp.IActiveDoc2 as IPartDoc);
             Vector3D opisiteDir = direction;
             opisiteDir.Negate();
 
@@ -117,15 +118,15 @@ namespace SwUtils
                     var res = surface.GetClosestPointOn(extremePoint.X, extremePoint.Y, extremePoint.Z) as double[];
                     var u = res[3];
                     var v = res[4];
-                    v1 = Math.Min(v1, u);
-                    u1 = Math.Min(u1, v);
+                    u1 = Math.Min(u1, u);
+                    v1 = Math.Min(v1, v);
                     u2 = Math.Max(u2, u);
                     v2 = Math.Max(v2, v);
                 }
 
                 var origin = Utils.ToSharpPoint(surface.Evaluate(0, 0, 0, 0) as double[]);
-                var pointOnX = Utils.ToSharpPoint(surface.Evaluate(u2 - v1, 0, 0, 0) as double[]);
-                var pointOnY = Utils.ToSharpPoint(surface.Evaluate(0, v2 - u1, 0, 0) as double[]);
+                var pointOnX = Utils.ToSharpPoint(surface.Evaluate(u2 - u1, 0, 0, 0) as double[]);
+                var pointOnY = Utils.ToSharpPoint(surface.Evaluate(0, v2 - v1, 0, 0) as double[]);
 
                 var length = (origin - pointOnX).Length;
                 var width = (origin - pointOnY).Length;
@@ -138,8 +139,8 @@ namespace SwUtils
                 var xsteps = 20;
                 var ysteps = 20;
 
-                var xstepsSize = (u2 - v1) / (xsteps - 1);
-                var ystepsSize = (v2 - u1) / (ysteps - 1);
+                var xstepsSize = (u2 - u1) / (xsteps - 1);
+                var ystepsSize = (v2 - v1) / (ysteps - 1);
 
                 var map = new byte[xsteps, ysteps];
 
@@ -156,7 +157,7 @@ namespace SwUtils
                     for (int y = 0; y < ysteps; y++)
                     {
                         var planarGridPoint = Utils.ToSharpPoint(surface
-                            .Evaluate(v1 + xstepsSize * x, u1 + ystepsSize * y, 0, 0) as double[]);
+                            .Evaluate(u1 + xstepsSize * x, v1 + ystepsSize * y, 0, 0) as double[]);
 
                         points.Add(planarGridPoint);
 
@@ -224,8 +225,8 @@ namespace SwUtils
         /// <returns></returns>
         int MarkHardFilterHoles(byte[,] map, byte mark)
         {
-            var maxU = map.GetLowerBound(0);
-            var maxV = map.GetLowerBound(1);
+            var uMin = map.GetLowerBound(0);
+            var vMin = map.GetLowerBound(1);
 
             var uMax = map.GetUpperBound(0);
             var vMax = map.GetUpperBound(1);
@@ -236,9 +237,9 @@ namespace SwUtils
             // loop thru U lanes
             //
 
-            for (int u = maxU; u <= uMax; u++)
+            for (int u = uMin; u <= uMax; u++)
             {
-                int i = maxV;
+                int i = vMin;
                 while (i <= vMax && map[u, i] != 1)
                 {
                     map[u, i] = mark;
@@ -249,7 +250,7 @@ namespace SwUtils
                 if (i <= vMax)
                 {
                     i = vMax;
-                    while (i > maxV && map[u, i] != 1)
+                    while (i > vMin && map[u, i] != 1)
                     {
                         map[u, i] = mark;
                         --i;
@@ -262,9 +263,9 @@ namespace SwUtils
             //
             // loop thru v lanes
             //
-            for (int v = maxV; v <= vMax; v++)
+            for (int v = vMin; v <= vMax; v++)
             {
-                int i = maxU;
+                int i = uMin;
                 while (i <= uMax && map[i, v] != 1)
                 {
                     if (map[i, v] == 0)
@@ -278,7 +279,7 @@ namespace SwUtils
                 if (i <= uMax)
                 {
                     i = uMax;
-                    while (i > maxU && map[i, v] != 1)
+                    while (i > uMin && map[i, v] != 1)
                     {
                         if (map[i, v] == 0)
                         {
@@ -310,17 +311,17 @@ namespace SwUtils
         int MarkSoftFilterHoles(byte[,] map, int minBodyU, int maxBodyU, int minBodyV, int maxBodyV, byte mark)
         {
 
-            var maxU = map.GetLowerBound(0);
-            var maxV = map.GetLowerBound(1);
+            var uMin = map.GetLowerBound(0);
+            var vMin = map.GetLowerBound(1);
 
             var uMax = map.GetUpperBound(0);
             var vMax = map.GetUpperBound(1);
 
             int filteredAreas = 0;
 
-            for (int u = maxU; u <= uMax; u++)
+            for (int u = uMin; u <= uMax; u++)
             {
-                for (int v = maxV; v <= vMax; v++)
+                for (int v = vMin; v <= vMax; v++)
                 {
                     if (u >= minBodyU && u <= maxBodyU && v >= minBodyV && v <= maxBodyV)
                         continue; // body area, ignore
@@ -338,7 +339,7 @@ namespace SwUtils
             return filteredAreas;
         }
 
-        private global::SolidWorks.Interop.sldworks.ISurface CreatePlanarSurface(Vector3D normal
+        private ISurface CreatePlanarSurface(Vector3D normal
             , Point3D pointOnSurface, ref Vector3D firstAxis, out Vector3D secondAxis)
         {
             if (firstAxis.Length == 0)
@@ -371,7 +372,7 @@ namespace SwUtils
             return mSwApp.IGetModeler().CreatePlanarSurface2(
                 new[] { pointOnSurface.X, pointOnSurface.Y, pointOnSurface.Z },
                 Utils.ToArray(normal),
-                Utils.ToArray(firstAxis)) as global::SolidWorks.Interop.sldworks.ISurface;
+                Utils.ToArray(firstAxis)) as ISurface;
         }
     }
 }
